@@ -1,0 +1,14 @@
+using CommunityToolkit.Maui.Core;
+
+namespace SolriVex;
+
+public partial class AppShell : Shell
+{
+
+    public AppShell()
+	{
+		// Applies the XAML: no flyout, hidden nav bar, green status bar.
+		InitializeComponent();
+	}
+
+}

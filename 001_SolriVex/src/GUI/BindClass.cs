@@ -1,0 +1,70 @@
+using Qing.Lib;
+using Qing.Util;
+using Qing.Lang;
+using System;
+using System.Collections.Generic;
+using Microsoft.Maui.Controls;
+using CommunityToolkit.Maui.Markup;
+using static CommunityToolkit.Maui.Markup.GridRowsColumns;
+using CommunityToolkit.Maui.Layouts;
+using CommunityToolkit.Maui.Alerts;
+using CommunityToolkit.Maui.Converters;
+using Microsoft.Maui;
+
+namespace SolriVex.GUI
+{
+    class BindClass : GUIProp
+    {
+        public BindClass(Obj obj) : base(obj) { }
+        public override Expr Qget(Ctx ctx = null) {
+            return new Expr(TP.STRING, obj.classs);
+        }
+
+        public override Expr Gset(Expr val, Ctx ctx = null) {
+            var clssExpr = val; if (val.Tp != TP.BRACE) clssExpr = clssExpr.Eval(ctx);
+            if (clssExpr.Tp == TP.BRACE)
+            {
+                obj.classs = val.List[1].ToStr();
+                foreach (var p in clssExpr.List)
+                {
+                    if (p.Tp == TP.OP)
+                    {
+                        if (p.Str() == "=" || p.Str() == ":" | p.Str() == "：")
+                        {
+                            if (obj.Map.ContainsKey(p.List[0].Str()))
+                            {
+                                Expr current = (Expr)obj.GetNow(p.List[0].Str());
+                                if (current.Tp == TP.MAP)
+                                {
+                                    if (p.List[0].Str() == "#类")
+                                    {
+                                        current.Prop().Qset(p, ctx);
+                                    }
+                                    else
+                                    {
+                                        current.Prop().Qset(p.List[1].Eval(ctx),ctx);
+                                    }
+                                }
+                                else
+                                {
+                                    obj.PutNow(p.List[0].Str(), p.List[1].Eval(ctx));
+
+                                }
+                            }
+                            else
+                            {
+                                obj.PutNow(p.List[0].Str(), p.List[1].Eval(ctx));
+                            }
+                        }
+                    }
+                }
+            }
+            else
+            {
+                throw new Exception("控件的类必须为元对象类型");
+            }
+            return val;
+
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using Qing.Lib;
+using Qing.Util;
+using Qing.Lang;
+using System;
+using System.Numerics;
+using Microsoft.Maui.Controls;
+using static CommunityToolkit.Maui.Markup.GridRowsColumns;
+using CommunityToolkit.Maui.Markup;
+using static Microsoft.Maui.Controls.Button;
+using Microsoft.Maui;
+
+namespace SolriVex.GUI
+{
+    class BindName : GUIProp
+    {
+        public BindName(Obj obj) : base(obj) { }
+        public override Expr Qget(Ctx ctx = null) {
+            return new Expr(TP.STRING, obj.name);
+        }
+
+        public override Expr Gset(Expr val, Ctx ctx = null) {
+            if (val.Tp == TP.STRING && val.Str().StartsWith("#"))
+            {
+                obj.name = val.Str();
+                ctx.Put(val.Str(), new Expr(TP.OBJECT, this.obj));
+            }
+            else
+            {
+                throw new Exception("控件的绑定名类型或格式不正确");
+            }
+            return val;
+
+        }
+    }
+}

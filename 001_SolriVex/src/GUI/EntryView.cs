@@ -1,0 +1,128 @@
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
+using Qing.Lang;
+
+namespace SolriVex.GUI
+{
+    /// <summary>
+    /// 单行文本框的包装器
+    /// </summary>
+    internal class EntryView : QBaseView
+    {
+        /// <summary>
+        /// 获取控件实例
+        /// </summary>
+        public EntryView()
+        {
+            Entry entry = new Entry
+            {
+                BackgroundColor = Color.Parse("#EEE"),
+            };
+
+            this.Raw = entry;
+            this.Map["#文本"] = new Expr(TP.Prop, new BindText(this));
+            this.Map["#字号"] = new Expr(TP.Prop, new BindFontSize(this));
+            this.Map["#前景色"] = new Expr(TP.Prop, new BindTextColor(this));
+            this.Map["#密码模式"] = new Expr(TP.Prop, new BindIsPassword(this));
+        }
+
+        private class BindText : GUIProp
+        {
+            public BindText(Obj obj) : base(obj) { }
+
+            public override Expr Qget(Ctx ctx = null)
+            {
+                TP tp = TP.Str;
+                return new Expr(tp, (this.obj.Raw as Entry).Text);
+            }
+
+            public override Expr Gset(Expr val, Ctx ctx = null)
+            {
+                Entry stext = this.obj.Raw as Entry;
+                if (val.Tp == TP.Str)
+                {
+                    stext.Text = val.Str();
+                }
+                else
+                {
+                    throw new System.Exception("输入框控件的文本值必须为字符串");
+                }
+
+                return val;
+            }
+        }
+
+        private class BindFontSize : GUIProp
+        {
+            public BindFontSize(Obj obj) : base(obj) { }
+
+            public override Expr Qget(Ctx ctx = null)
+            {
+                TP tp = TP.Int;
+                return new Expr(tp, (int)(this.obj.Raw as Entry).FontSize);
+            }
+
+            public override Expr Gset(Expr val, Ctx ctx = null)
+            {
+                Entry stext = this.obj.Raw as Entry;
+                if (val.Tp == TP.Int)
+                {
+                    stext.FontSize = val.Int();
+                }
+                else
+                {
+                    throw new System.Exception("输入框控件的字号必须为整数");
+                }
+
+                return val;
+            }
+        }
+
+        private class BindTextColor : GUIProp
+        {
+            public BindTextColor(Obj obj) : base(obj) { }
+
+            public override Expr Qget(Ctx ctx = null)
+            {
+                TP tp = TP.Str;
+                return new Expr(tp, (this.obj.Raw as Entry).TextColor.ToHex());
+            }
+
+            public override Expr Gset(Expr val, Ctx ctx = null)
+            {
+                Entry stext = this.obj.Raw as Entry;
+                if (val.Tp == TP.Str)
+                {
+                    stext.TextColor = Color.Parse(val.Str());
+                }
+                else
+                {
+                    throw new System.Exception("输入框控件的前景色必须为字符串");
+                }
+
+                return val;
+            }
+        }
+
+        private class BindIsPassword : GUIProp
+        {
+            public BindIsPassword(Obj obj) : base(obj) { }
+
+            public override Expr Qget(Ctx ctx = null)
+            {
+                TP tp = TP.Bool;
+                return new Expr(tp, (this.obj.Raw as Entry).IsPassword);
+            }
+
+            public override Expr Gset(Expr val, Ctx ctx = null)
+            {
+                Entry stext = this.obj.Raw as Entry;
+                stext.IsPassword = val.ToBool();
+
+                return val;
+            }
+        }
+
+
+    }
+}

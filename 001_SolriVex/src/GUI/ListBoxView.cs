@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Numerics;
+using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Layouts;
+using Qing.Lang;
+
+namespace SolriVex.GUI
+{
+    internal class ListBoxView : QBaseView
+    {
+        public List<string> SourceList = new();
+        public Expr ChangedCommand = Expr.NoneExpr;
+
+        public ListBoxView()
+        {
+            var listView = new ListView ();
+            Raw=listView;
+            Map["#列表"] = new (TP.OBJ, new BindSourceList(this));
+            Map["#选中项"] = new (TP.OBJ, new BindSelectedItem(this));
+            Map["@变更命令"] = new (TP.OBJ, new BindSelectedChanged(this));
+            listView.ItemSelected += (s, e) =>
+            {
+                if (this.ChangedCommand.Tp == TP.FUN)
+                {
+                    this.ChangedCommand.Func().Run(new List<Expr> { new Expr(TP.STR, (e.SelectedItem as string)!) }, this.ChangedCommand.Func().BindCtx);
+                }
+            };
+        }
+
+        class BindSourceList : GUIProp
+        {
+            public BindSourceList(Obj obj) : base(obj)
+            {
+            }
+
+            public override Expr Qget(Ctx? ctx = null)
+            {
+                List<Expr> list = new();
+                foreach (var item in (this.obj as ListBoxView)!.SourceList)
+                {
+                    list.Add(new (TP.STR, item));
+                }
+                return new (TP.LIST, 0, list);
+            }
+
+            public override Expr Gset(Expr val, Ctx? ctx = null)
+            {
+                ListBoxView _this = (this.obj as ListBoxView)!;
+                var raw_val = (this.obj as dynamic).Raw;
+                var prop = raw_val as Microsoft.Maui.Controls.ListView;
+                if (val.Tp == TP.LIST)
+                {
+                    List<string> l = new();
+                    foreach (var item in val.List)
+                    {
+                        if (item.Tp == TP.STR)
+                            l.Add(item.Str());
+                        else
+                            l.Add(item.ToStr());
+                    }
+                    _this.SourceList = l;
+                    prop!.ItemsSource = l;
+                    return val;
+                }
+                else
+                {
+                    throw new Exception("列表框控件的列表必须为字符串数组");
+                }
+            }
+        }
+
+        class BindSelectedItem : GUIProp
+        {
+            public BindSelectedItem(Obj obj) : base(obj)
+            {
+            }
+
+            public override Expr Qget(Ctx? ctx = null)
+            {
+                var raw_val=(this.obj as dynamic).Raw;
+                var prop=raw_val as Microsoft.Maui.Controls.ListView;
+                return new (TP.STR, (prop!.SelectedItem as string)!);
+            }
+
+            public override Expr Gset(Expr val, Ctx? ctx = null)
+            {
+                ListBoxView _this = (this.obj as ListBoxView)!;
+                var raw_val=(this.obj as dynamic).Raw;
+                if (val.Tp == TP.STR)
+                {
+                    var prop = raw_val as Microsoft.Maui.Controls.ListView;
+                    if (prop != null && _this.SourceList.IndexOf(val.Str()) >= 0)
+                        prop.SelectedItem = val.Str();
+                    return val;
+                }
+                else
+                {
+                    throw new Exception("列表框控件的选中项必须为字符串");
+                }
+            }
+        }
+
+        class BindSelectedChanged : GUIProp
+        {
+            public BindSelectedChanged(Obj obj) : base(obj)
+            {
+            }
+
+            public override Expr Qget(Ctx? ctx = null)
+            {
+                return (this.obj as ListBoxView)!.ChangedCommand;
+            }
+
+            public override Expr Gset(Expr val, Ctx? ctx = null)
+            {
+                ListBoxView _this = (this.obj as ListBoxView)!;
+                if (val.Tp == TP.FUN)
+                {
+                    _this.ChangedCommand = val;
+                    return val;
+                }
+                else
+                {
+                    throw new Exception("列表框控件的变更命令必须为函数");
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+#pragma warning disable 1591
+
+namespace SolriVex {
+	[System.CodeDom.Compiler.GeneratedCodeAttribute ("Xamarin.Android.Build.Tasks", "13.1.99.25")]
+	public partial class Resource
+	{
+		static Resource()
+		{
+			Android.Runtime.ResourceIdManager.UpdateIdValues();
+		}
+	}
+}
+#pragma warning restore 1591

@@ -1,0 +1,70 @@
+using Qing.Lang;
+
+namespace Qing.Std
+{
+    class MathMin : Native
+    {
+        public override string Name { get; set; } = "最小值";
+        public override string Desc { get; set; } = "不定参数-数字，返回数字；传入任意个数的数字，返回其中的最小值";
+        public override Expr Run(List<Expr> args, Ctx ctx, Obj obj = null, List<Expr> namedArgs = null)
+        {
+            if (args.Count == 0) return Expr.Err("#数学库@最小值函数参数不足");
+            var i = 0;
+            var mi = 0;
+            var min = decimal.MaxValue;
+            if (args.Count > 0 && args[0].Tp == TP.Arr)
+            {
+                var e0 = args[0].List;
+                for (; i < args[0].List.Count; i++)
+                {
+                    if (e0[i].Tp != TP.Int && e0[i].Tp != TP.Float)
+                    {
+                        return Expr.Err("#数学库@最小值函数参数类型错误");
+                    }
+                    if (e0[i].Tp == TP.Int)
+                    {
+                        if (e0[i].Int() < min)
+                        {
+                            min = e0[i].Int();
+                            mi = i;
+                        }
+                    }
+                    else if (e0[i].Tp == TP.Float)
+                    {
+                        if (e0[i].Float() < min)
+                        {
+                            min = e0[i].Float();
+                            mi = i;
+                        }
+                    }
+                }
+                return e0[mi].Dup();
+            }
+            while (i < args.Count)
+            {
+                if (args[i].Tp != TP.Int && args[i].Tp != TP.Float)
+                {
+                    return Expr.Err("#数学库@最小值函数参数类型错误");
+                }
+                if (args[i].Tp == TP.Int)
+                {
+                    if (args[i].Int() < min)
+                    {
+                        min = args[i].Int();
+                        mi = i;
+                    }
+                }
+                else if (args[i].Tp == TP.Float)
+                {
+                    if (args[i].Float() < min)
+                    {
+                        min = args[i].Float();
+                        mi = i;
+                    }
+                }
+                i++;
+            }
+            return args[mi].Dup();
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using Qing.Lang;
+
+namespace Qing.Std
+{
+    class ParseJson : Native
+    {
+        public override string Name { get; set; } = "解析Json";
+        public override string Desc { get; set; } = "参数1-字符串，返回任意；将参数1字符串解析为对应的数据";
+        public override Expr Run(List<Expr> args, Ctx ctx, Obj obj = null, List<Expr> namedArgs = null)
+        {
+            if (args.Count > 0 && args[0].Tp == TP.Str)
+            {
+                try
+                {
+                    return parseJson(args[0].Str());
+                }
+                catch (Exception e)
+                {
+                    return Expr.Err("解析Json函数出错，" + e.Message);
+                }
+            }
+            else return Expr.Err("解析Json函数参数错误");
+        }
+
+        public static Expr parseJson(string str)
+        {
+            var repstr = str.Trim();
+            if (repstr[0] == '"')
+            {
+                return new Expr(TP.Str, repstr[1..(repstr.Length - 1)]);
+            }
+            else if (Parser.IsNumberStr(repstr) == 0)
+            {
+                return new Expr(TP.Int, Convert.ToInt32(repstr));
+            }
+            else if (Parser.IsNumberStr(repstr) == 1)
+            {
+                return new Expr(TP.Float, Convert.ToDecimal(repstr));
+            }
+            else
+            {
+                var v = new Expr(0);
+                if (str[0] == '[')
+                {
+                    v.Tp = TP.Arr;
+                    v.List = new List<Expr>();
+                    var v0 = str[1..(str.Length - 1)].Split(',');
+                    foreach (var e in v0)
+                    {
+                        v.List.Add(parseJson(e));
+                    }
+                    return v;
+                }
+                else if (str[0] == '{')
+                {
+                    v.Tp = TP.Obj;
+                    v.Val = new Obj();
+                    var v0 = str[1..(str.Length - 1)].Split(',');
+                    if (v0.Length == 1 && v0[0] == "") return v;
+                    foreach (var e in v0)
+                    {
+                        var v1 = e.Split(':');
+                        if (v1.Length != 2)
+                        {
+                            throw new Exception("对象类型的Json字符串格式错误");
+                        }
+                        var k = v1[0].Trim();
+                        k = "#" + k[1..(k.Length - 1)].Trim();
+                        var vl = v1[1].Trim();
+                        if (k[0] == '"')
+                        {
+                            k = k[1..(k.Length - 1)];
+                        }
+                        var expr = parseJson(vl);
+                        v.Ctx().PutNow(k, expr);
+                    }
+                    return v;
+                }
+            }
+            return new(0);
+        }
+    }
+}
