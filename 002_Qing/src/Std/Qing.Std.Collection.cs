@@ -79,13 +79,13 @@ namespace Qing.Std
                 if (len == 1)
                 {
                     var e = new Expr(TP.Bin, bin[s..(s + 1)], 0, "标准输入");
-                    args[0].Val = bin[0..s].Concat(bin[(s + 1)..]);
+                    args[0].Val = bin[0..s].Concat(bin[(s + 1)..]).ToArray();
                     return e;
                 }
                 else
                 {
-                    var e = new Expr(TP.Str, bin[s..(s + len)], 0, "标准输入");
-                    args[0].Val = bin[0..s].Concat(bin[(s + len)..]);
+                    var e = new Expr(TP.Bin, bin[s..(s + len)], 0, "标准输入");
+                    args[0].Val = bin[0..s].Concat(bin[(s + len)..]).ToArray();
                     return e;
                 }
             }
@@ -167,12 +167,12 @@ namespace Qing.Std
                 }
                 if (len == 1)
                 {
-                    var e = new Expr(TP.Rune, bin[s..(s + 1)], 0, "标准输入");
+                    var e = new Expr(TP.Bin, bin[s..(s + 1)], 0, "标准输入");
                     return e;
                 }
                 else
                 {
-                    var e = new Expr(TP.Str, bin[s..(s + len)], 0, "标准输入");
+                    var e = new Expr(TP.Bin, bin[s..(s + len)], 0, "标准输入");
                     return e;
                 }
             }
