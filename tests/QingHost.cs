@@ -11,6 +11,7 @@ public static class QingHost
 
     public static void Reset(bool withLibrary = true)
     {
+        Env.ConsoleGUI = null;
         Env.LibCtx = new Ctx(CtxTp.Basic);
         if (withLibrary)
         {

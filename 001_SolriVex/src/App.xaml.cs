@@ -4,9 +4,13 @@ public partial class App : Application
 {
     public static TService GetService<TService>() => CurrentServices.GetService<TService>();
     /// <summary>
-    /// Android-only: resolves through MauiApplication; unregistered types yield default.
+    /// Resolves through the running MAUI application; unregistered types yield default.
     /// </summary>
+#if ANDROID
     public static IServiceProvider CurrentServices => MauiApplication.Current.Services;
+#else
+    public static IServiceProvider CurrentServices => IPlatformApplication.Current.Services;
+#endif
 
     public App()
     {

@@ -3,9 +3,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using CommunityToolkit.Maui.Behaviors;
 using CommunityToolkit.Maui.Core;
-using CommunityToolkit.Maui.Markup;
 using CommunityToolkit.Maui.Storage;
 using CommunityToolkit.Maui.Alerts;
 

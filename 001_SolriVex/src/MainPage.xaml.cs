@@ -107,9 +107,11 @@ public partial class MainPage : ContentPage
     }
     void RunButtonTapped(object sender,EventArgs args)
     {
+#if ANDROID
         if(Platform.CurrentActivity.CurrentFocus!=null){
             Platform.CurrentActivity.HideKeyboard(Platform.CurrentActivity.CurrentFocus);
         }
+#endif
         RunBtn.Focus();
         string code=LineEntry.Text.Trim();
         if(code==""){
@@ -173,9 +175,11 @@ public partial class MainPage : ContentPage
     void ConsoleViewTapped(object sender,TappedEventArgs e)
     {
         SymbolBox.IsVisible=false;
+#if ANDROID
         if(Platform.CurrentActivity.CurrentFocus!=null){
             Platform.CurrentActivity.HideKeyboard(Platform.CurrentActivity.CurrentFocus);
         }
+#endif
     }
     public void makePrompt()
     {

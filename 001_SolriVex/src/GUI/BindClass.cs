@@ -1,14 +1,7 @@
-using Qing.Lib;
-using Qing.Util;
 using Qing.Lang;
 using System;
 using System.Collections.Generic;
 using Microsoft.Maui.Controls;
-using CommunityToolkit.Maui.Markup;
-using static CommunityToolkit.Maui.Markup.GridRowsColumns;
-using CommunityToolkit.Maui.Layouts;
-using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Converters;
 using Microsoft.Maui;
 
 namespace SolriVex.GUI
@@ -17,24 +10,24 @@ namespace SolriVex.GUI
     {
         public BindClass(Obj obj) : base(obj) { }
         public override Expr Qget(Ctx ctx = null) {
-            return new Expr(TP.STRING, obj.classs);
+            return new Expr(TP.Str, (obj as QBaseView).classs);
         }
 
         public override Expr Gset(Expr val, Ctx ctx = null) {
-            var clssExpr = val; if (val.Tp != TP.BRACE) clssExpr = clssExpr.Eval(ctx);
-            if (clssExpr.Tp == TP.BRACE)
+            var clssExpr = val; if (val.Tp != TP.Brace) clssExpr = clssExpr.Eval(ctx);
+            if (clssExpr.Tp == TP.Brace)
             {
-                obj.classs = val.List[1].ToStr();
+                (obj as QBaseView).classs = val.List[1].ToStr();
                 foreach (var p in clssExpr.List)
                 {
-                    if (p.Tp == TP.OP)
+                    if (p.Tp == TP.Op)
                     {
                         if (p.Str() == "=" || p.Str() == ":" | p.Str() == "：")
                         {
                             if (obj.Map.ContainsKey(p.List[0].Str()))
                             {
                                 Expr current = (Expr)obj.GetNow(p.List[0].Str());
-                                if (current.Tp == TP.MAP)
+                                if (current.Tp == TP.Prop)
                                 {
                                     if (p.List[0].Str() == "#类")
                                     {

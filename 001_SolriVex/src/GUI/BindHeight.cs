@@ -1,7 +1,5 @@
 using System;
-using Qing.Util;
 using Qing.Lang;
-using static CommunityToolkit.Maui.Markup.GridRowsColumns;
 using Microsoft.Maui.Controls;
 using CommunityToolkit.Maui.Markup;
 
@@ -11,12 +9,12 @@ namespace SolriVex.GUI
     {
         public BindHeight(Obj obj) : base(obj) { }
         public override Expr Qget(Ctx ctx = null) {
-            return new Expr(TP.INT, (obj as QBaseView).h);
+            return new Expr(TP.Int, (obj as QBaseView).h);
         }
         public override Expr Gset(Expr val, Ctx ctx = null) {
             QBaseView bv = (obj as QBaseView);
             Microsoft.Maui.Controls.View controls = (obj.Raw) as Microsoft.Maui.Controls.View;
-            if (val.Tp == TP.INT)
+            if (val.Tp == TP.Int)
             {
                 bv.h = val.Int();
                 bv.w = controls.Width >= 0 ? (int)controls.Width : bv.w;

@@ -1,11 +1,7 @@
-using Qing.Lib;
-using Qing.Util;
 using Qing.Lang;
 using System;
 using System.Numerics;
 using Microsoft.Maui.Controls;
-using static CommunityToolkit.Maui.Markup.GridRowsColumns;
-using CommunityToolkit.Maui.Markup;
 using static Microsoft.Maui.Controls.Button;
 using Microsoft.Maui;
 
@@ -15,14 +11,14 @@ namespace SolriVex.GUI
     {
         public BindName(Obj obj) : base(obj) { }
         public override Expr Qget(Ctx ctx = null) {
-            return new Expr(TP.STRING, obj.name);
+            return new Expr(TP.Str, (obj as QBaseView).name);
         }
 
         public override Expr Gset(Expr val, Ctx ctx = null) {
-            if (val.Tp == TP.STRING && val.Str().StartsWith("#"))
+            if (val.Tp == TP.Str && val.Str().StartsWith("#"))
             {
-                obj.name = val.Str();
-                ctx.Put(val.Str(), new Expr(TP.OBJECT, this.obj));
+                (obj as QBaseView).name = val.Str();
+                ctx.Put(val.Str(), new Expr(TP.Obj, this.obj));
             }
             else
             {

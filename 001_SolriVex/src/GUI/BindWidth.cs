@@ -1,7 +1,5 @@
 using System;
-using Qing.Util;
 using Qing.Lang;
-using static CommunityToolkit.Maui.Markup.GridRowsColumns;
 using CommunityToolkit.Maui.Markup;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui;
@@ -12,12 +10,12 @@ namespace SolriVex.GUI
     {
         public BindWidth(Obj obj) : base(obj) { }
         public override Expr Qget(Ctx ctx = null) {
-            return new Expr(TP.INT,(obj as QBaseView).w);
+            return new Expr(TP.Int,(obj as QBaseView).w);
         }
         public override Expr Gset(Expr val, Ctx ctx = null) {
             QBaseView bv = (obj as QBaseView);
             Microsoft.Maui.Controls.View controls= (obj.Raw) as Microsoft.Maui.Controls.View;
-            if (val.Tp == TP.INT)
+            if (val.Tp == TP.Int)
             {
                bv.w = val.Int();
                bv.h = controls.Height >= 0 ? (int)controls.Height : bv.h;

@@ -86,7 +86,7 @@ class ButtonView : QBaseView
                 new Expr(TP.Int, (int)btn.Raw.Padding.Bottom),
                 new Expr(TP.Int, (int)btn.Raw.Padding.Left),
             ];
-            var ret = new Expr(TP.Array, 0, [.. exprs]);
+            var ret = new Expr(TP.Arr, 0, [.. exprs]);
             return ret;
         }
         public override Expr Gset(Expr val, Ctx? ctx = null)
@@ -96,7 +96,7 @@ class ButtonView : QBaseView
             {
                 btn.Raw.Padding = new Thickness(val.Int());
             }
-            else if (val.Tp == TP.Array)
+            else if (val.Tp == TP.Arr)
             {
                 if (val.List.Count == 0)
                 {

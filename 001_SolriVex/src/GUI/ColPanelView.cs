@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
-using Qing;
 using Qing.Lang;
 
 namespace SolriVex.GUI {
@@ -14,26 +13,26 @@ namespace SolriVex.GUI {
             public override Expr Qget(Ctx ctx = null) {
                 List<Expr> parr = new List<Expr>();
 
-                parr.Add(new Expr(TP.INT, (int)(obj.Raw as StackLayout).Padding.Top));
-                parr.Add(new Expr(TP.INT, (int)(obj.Raw as StackLayout).Padding.Right));
-                parr.Add(new Expr(TP.INT, (int)(obj.Raw as StackLayout).Padding.Bottom));
-                parr.Add(new Expr(TP.INT, (int)(obj.Raw as StackLayout).Padding.Left));
+                parr.Add(new Expr(TP.Int, (int)(obj.Raw as StackLayout).Padding.Top));
+                parr.Add(new Expr(TP.Int, (int)(obj.Raw as StackLayout).Padding.Right));
+                parr.Add(new Expr(TP.Int, (int)(obj.Raw as StackLayout).Padding.Bottom));
+                parr.Add(new Expr(TP.Int, (int)(obj.Raw as StackLayout).Padding.Left));
 
-                return new Expr(TP.ARR, 0, parr);
+                return new Expr(TP.Arr, 0, parr);
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null) {
                 StackLayout lay = obj.Raw as StackLayout;
 
-                if (val.Tp == TP.INT) {
+                if (val.Tp == TP.Int) {
                     lay.Padding = new Thickness(val.Int());
-                } else if (val.Tp == TP.ARR) {
+                } else if (val.Tp == TP.Arr) {
                     if (val.List.Count == 0) {
                         throw new Exception("按钮控件的内边距必须为整数或整数数组");
                     }
                     
                     foreach (Expr item in val.List) {
-                        if (item.Tp != TP.INT) {
+                        if (item.Tp != TP.Int) {
                             throw new Exception("按钮控件的内边距必须为整数或整数数组");
                         }
                     }
@@ -83,13 +82,13 @@ namespace SolriVex.GUI {
             }
 
             public override Expr Qget(Ctx ctx = null) {
-                return new Expr(TP.INT, (obj.Raw as StackLayout).Spacing);
+                return new Expr(TP.Int, (obj.Raw as StackLayout).Spacing);
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null) {
                 StackLayout lay = obj.Raw as StackLayout;
 
-                if (val.Tp == TP.INT) {
+                if (val.Tp == TP.Int) {
                     lay.Spacing = val.Int();
                 } else {
                     throw new Exception("行面板控件的间隔必须为整数");
@@ -106,8 +105,8 @@ namespace SolriVex.GUI {
 
             Raw = layout;
 
-            Map["#内边距"] = new Expr(TP.PROP, new BindPadding(this));
-            Map["#间隔"] = new Expr(TP.PROP, new BindSpacing(this));
+            Map["#内边距"] = new Expr(TP.Prop, new BindPadding(this));
+            Map["#间隔"] = new Expr(TP.Prop, new BindSpacing(this));
         }
 
         public override bool AddChild(View element, int idx) {

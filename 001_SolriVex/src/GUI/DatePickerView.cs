@@ -11,7 +11,7 @@ namespace SolriVex.GUI {
             }
 
             public override Expr Qget(Ctx ctx = null) {
-                Expr expr = new Expr(TP.OBJ, new DateObj());
+                Expr expr = new Expr(TP.Obj, new DateObj());
 
                 expr.Obj().Raw = (obj.Raw as DatePicker).Date;
 
@@ -21,7 +21,7 @@ namespace SolriVex.GUI {
             public override Expr Gset(Expr val, Ctx ctx = null) {
                 DatePicker picker = obj.Raw as DatePicker;
 
-                if (val.Tp == TP.OBJ && val.Obj().Raw is DateTime) {
+                if (val.Tp == TP.Obj && val.Obj().Raw is DateTime) {
                     picker.Date = (DateTime)val.Obj().Raw;
                 } else {
                     throw new Exception("日期选择器的日期属性必须为日期对象");
@@ -36,13 +36,13 @@ namespace SolriVex.GUI {
             }
 
             public override Expr Qget(Ctx ctx = null) {
-                return new Expr(TP.STR, (obj.Raw as DatePicker).Format);
+                return new Expr(TP.Str, (obj.Raw as DatePicker).Format);
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null) {
                 DatePicker picker = obj.Raw as DatePicker;
 
-                if (val.Tp == TP.STR) {
+                if (val.Tp == TP.Str) {
                     picker.Format = val.Str();
                 } else {
                     throw new Exception("日期选择器的日期格式必须为字符串");
@@ -57,13 +57,13 @@ namespace SolriVex.GUI {
             }
 
             public override Expr Qget(Ctx ctx = null) {
-                return new Expr(TP.INT, (int)((obj.Raw as DatePicker).FontSize));
+                return new Expr(TP.Int, (int)((obj.Raw as DatePicker).FontSize));
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null) {
                 DatePicker picker = obj.Raw as DatePicker;
 
-                if (val.Tp == TP.INT) {
+                if (val.Tp == TP.Int) {
                     picker.FontSize = val.Int();
                 } else {
                     throw new Exception("日期选择器的字号必须为整数");
@@ -78,13 +78,13 @@ namespace SolriVex.GUI {
             }
 
             public override Expr Qget(Ctx ctx = null) {
-                return new Expr(TP.STR, (obj.Raw as DatePicker).TextColor.ToHex());
+                return new Expr(TP.Str, (obj.Raw as DatePicker).TextColor.ToHex());
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null) {
                 DatePicker picker = obj.Raw as DatePicker;
 
-                if (val.Tp == TP.STR) {
+                if (val.Tp == TP.Str) {
                     picker.TextColor = Microsoft.Maui.Graphics.Color.Parse(val.Str());
                 } else {
                     throw new Exception("日期选择器的前景色必须为字符串");
@@ -98,10 +98,10 @@ namespace SolriVex.GUI {
             DatePicker picker = new DatePicker();
             Raw = picker;
 
-            Map["#日期"] = new Expr(TP.PROP, new BindDate(this));
-            Map["#日期格式"] = new Expr(TP.PROP, new BindFormat(this));
-            Map["#字号"] = new Expr(TP.PROP, new BindFontSize(this));
-            Map["#前景色"] = new Expr(TP.PROP, new BindTextColor(this));
+            Map["#日期"] = new Expr(TP.Prop, new BindDate(this));
+            Map["#日期格式"] = new Expr(TP.Prop, new BindFormat(this));
+            Map["#字号"] = new Expr(TP.Prop, new BindFontSize(this));
+            Map["#前景色"] = new Expr(TP.Prop, new BindTextColor(this));
         }
     }
 }

@@ -207,7 +207,7 @@ namespace SolriVex.GUI
                 {
                     //检查控件是否有对应的绑定属性，才能绑定
                     Expr prop = vew.GetNow(at.List[0].Str());
-                    if (prop.Tp == TP.Pack)
+                    if (prop.Tp == TP.Prop)
                     {
                         if (at.List[0].Str() == "#类")
                         {
@@ -238,13 +238,13 @@ namespace SolriVex.GUI
                     Expr cld = cn.Eval(ctx);
                     if (cld.Tp == TP.Obj && cld.Obj().Raw is Microsoft.Maui.Controls.View)
                     {
-                        vew.AddChild(cld.Obj().Raw as Microsoft.Maui.Controls.View);
+                        vew.AddChild(cld.Obj().Raw as Microsoft.Maui.Controls.View, -1);
                         vew.Children.Add(cld);
                     }
                     else if (cld.Tp == TP.Tag)
                     {
                         var na = GUI.MakeView(cld, ctx, obj);
-                        vew.AddChild((Microsoft.Maui.Controls.View)na.Obj().Raw);
+                        vew.AddChild((Microsoft.Maui.Controls.View)na.Obj().Raw, -1);
                         vew.Children.Add(na);
                     }
                 }

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Markup;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
@@ -12,8 +11,8 @@ namespace SolriVex.GUI
         public ImageView() : base()
         {
             this.Raw = new Microsoft.Maui.Controls.Image();
-            this.Map["#源"] = new Expr(TP.Pack, new BindSource(this));
-            this.Map["#适应"] = new Expr(TP.Pack, new BindAspect(this));
+            this.Map["#源"] = new Expr(TP.Prop, new BindSource(this));
+            this.Map["#适应"] = new Expr(TP.Prop, new BindAspect(this));
         }
         class BindSource : GUIProp
         {

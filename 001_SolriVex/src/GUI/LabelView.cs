@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Markup;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
@@ -12,9 +11,9 @@ namespace SolriVex.GUI
         public LabelView():base()
         {
             this.Raw = new Microsoft.Maui.Controls.Label();
-            this.Map["#文本"] = new Expr(TP.Pack, new BindText(this));
-            this.Map["#字号"] = new Expr(TP.Pack, new BindFontSize(this));
-            this.Map["#前景色"] = new Expr(TP.Pack, new BindTextColor(this));
+            this.Map["#文本"] = new Expr(TP.Prop, new BindText(this));
+            this.Map["#字号"] = new Expr(TP.Prop, new BindFontSize(this));
+            this.Map["#前景色"] = new Expr(TP.Prop, new BindTextColor(this));
         }
         class BindText : GUIProp
         {

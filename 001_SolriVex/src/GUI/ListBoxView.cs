@@ -17,14 +17,14 @@ namespace SolriVex.GUI
         {
             var listView = new ListView ();
             Raw=listView;
-            Map["#列表"] = new (TP.OBJ, new BindSourceList(this));
-            Map["#选中项"] = new (TP.OBJ, new BindSelectedItem(this));
-            Map["@变更命令"] = new (TP.OBJ, new BindSelectedChanged(this));
+            Map["#列表"] = new (TP.Prop, new BindSourceList(this));
+            Map["#选中项"] = new (TP.Prop, new BindSelectedItem(this));
+            Map["@变更命令"] = new (TP.Prop, new BindSelectedChanged(this));
             listView.ItemSelected += (s, e) =>
             {
-                if (this.ChangedCommand.Tp == TP.FUN)
+                if (this.ChangedCommand.Tp == TP.Func)
                 {
-                    this.ChangedCommand.Func().Run(new List<Expr> { new Expr(TP.STR, (e.SelectedItem as string)!) }, this.ChangedCommand.Func().BindCtx);
+                    this.ChangedCommand.Func().Run(new List<Expr> { new Expr(TP.Str, (e.SelectedItem as string)!) }, this.ChangedCommand.Func().BindCtx);
                 }
             };
         }
@@ -40,9 +40,9 @@ namespace SolriVex.GUI
                 List<Expr> list = new();
                 foreach (var item in (this.obj as ListBoxView)!.SourceList)
                 {
-                    list.Add(new (TP.STR, item));
+                    list.Add(new (TP.Str, item));
                 }
-                return new (TP.LIST, 0, list);
+                return new (TP.Arr, 0, list);
             }
 
             public override Expr Gset(Expr val, Ctx? ctx = null)
@@ -50,12 +50,12 @@ namespace SolriVex.GUI
                 ListBoxView _this = (this.obj as ListBoxView)!;
                 var raw_val = (this.obj as dynamic).Raw;
                 var prop = raw_val as Microsoft.Maui.Controls.ListView;
-                if (val.Tp == TP.LIST)
+                if (val.Tp == TP.Arr)
                 {
                     List<string> l = new();
                     foreach (var item in val.List)
                     {
-                        if (item.Tp == TP.STR)
+                        if (item.Tp == TP.Str)
                             l.Add(item.Str());
                         else
                             l.Add(item.ToStr());
@@ -81,14 +81,14 @@ namespace SolriVex.GUI
             {
                 var raw_val=(this.obj as dynamic).Raw;
                 var prop=raw_val as Microsoft.Maui.Controls.ListView;
-                return new (TP.STR, (prop!.SelectedItem as string)!);
+                return new (TP.Str, (prop!.SelectedItem as string)!);
             }
 
             public override Expr Gset(Expr val, Ctx? ctx = null)
             {
                 ListBoxView _this = (this.obj as ListBoxView)!;
                 var raw_val=(this.obj as dynamic).Raw;
-                if (val.Tp == TP.STR)
+                if (val.Tp == TP.Str)
                 {
                     var prop = raw_val as Microsoft.Maui.Controls.ListView;
                     if (prop != null && _this.SourceList.IndexOf(val.Str()) >= 0)
@@ -116,7 +116,7 @@ namespace SolriVex.GUI
             public override Expr Gset(Expr val, Ctx? ctx = null)
             {
                 ListBoxView _this = (this.obj as ListBoxView)!;
-                if (val.Tp == TP.FUN)
+                if (val.Tp == TP.Func)
                 {
                     _this.ChangedCommand = val;
                     return val;

@@ -21,14 +21,14 @@ internal class PickerView : QBaseView
         Picker picker = new();
         picker.Title = "";
         Raw = picker;
-        Map["#标题"] = new Expr(TP.Set, new BindTitle(this));
-        Map["#字号"] = new Expr(TP.Set, new BindFontSize(this));
-        Map["#标题颜色"] = new Expr(TP.Set, new BindTitleColor(this));
-        Map["#前景色"] = new Expr(TP.Set, new BindTextColor(this));
-        Map["#列表"] = new Expr(TP.Set, new BindSourceList(this));
-        Map["#选中序号"] = new Expr(TP.Set, new BindSelectedIndex(this));
-        Map["#选中项"] = new Expr(TP.Set, new BindSelectedItem(this));
-        Map["@变更命令"] = new Expr(TP.Set, new BindSelectedChanged(this));
+        Map["#标题"] = new Expr(TP.Prop, new BindTitle(this));
+        Map["#字号"] = new Expr(TP.Prop, new BindFontSize(this));
+        Map["#标题颜色"] = new Expr(TP.Prop, new BindTitleColor(this));
+        Map["#前景色"] = new Expr(TP.Prop, new BindTextColor(this));
+        Map["#列表"] = new Expr(TP.Prop, new BindSourceList(this));
+        Map["#选中序号"] = new Expr(TP.Prop, new BindSelectedIndex(this));
+        Map["#选中项"] = new Expr(TP.Prop, new BindSelectedItem(this));
+        Map["@变更命令"] = new Expr(TP.Prop, new BindSelectedChanged(this));
         picker.SelectedIndexChanged += (s, e) =>
         {
             Picker p = s as Picker;

@@ -1,7 +1,6 @@
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Layouts;
 using Microsoft.CSharp.RuntimeBinder;
-using SolriVex.VM;
 using System;
 using Qing.Lang;
 using Microsoft.Maui.Graphics;
@@ -70,12 +69,12 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
-                var tp=TP.Std;
+                var tp=TP.Str;
                 return new(tp, (obj.Raw as QBasePage).TitleLable.Text);
             }
             public override Expr Gset(Expr val, Ctx ctx = null)
             {
-                if (val.Tp==TP.Std)
+                if (val.Tp==TP.Str)
                 {
                     (obj.Raw as QBasePage).TitleLable.Text = val.Str();
                 }
@@ -114,12 +113,12 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
-                var tp = TP.Std;
+                var tp = TP.Str;
                 return new(tp, (obj.Raw as QBasePage).TitleLable.TextColor.ToHex());
             }
             public override Expr Gset(Expr val, Ctx ctx = null)
             {
-                if (val.Tp == TP.Std)
+                if (val.Tp == TP.Str)
                 {
                     (obj.Raw as QBasePage).TitleLable.TextColor = Color.Parse(val.Str());
                 }
@@ -141,12 +140,12 @@ namespace SolriVex.GUI
                 // The XAML gives Panel no background, so BackgroundColor stays null until a script
                 // sets one. Returning none here avoids calling ToHex on null.
                 if ((obj.Raw as QBasePage).Panel.BackgroundColor == null) return Expr.NoneExpr;
-                var tp = TP.Std;
+                var tp = TP.Str;
                 return new(tp, (obj.Raw as QBasePage).Panel.BackgroundColor.ToHex());
             }
             public override Expr Gset(Expr val, Ctx ctx = null)
             {
-                if (val.Tp == TP.Std)
+                if (val.Tp == TP.Str)
                 {
                     (obj.Raw as QBasePage).Panel.BackgroundColor = Color.Parse(val.Str());
                 }

@@ -1,10 +1,5 @@
-using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Core;
-using CommunityToolkit.Maui.Markup;
-using CommunityToolkit.Maui.Storage;
 using Microsoft.Maui.Storage;
 using Qing.Lang;
-using Qing.LSP;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 
 namespace SolriVex.GUI
@@ -17,10 +12,10 @@ namespace SolriVex.GUI
         {
             page = new QBasePage();
             Raw = page;
-            Map["#标题"] = new Expr(TP.Method, new QBasePage.BindTitle(this));
-            Map["#标题字号"] = new Expr(TP.Method, new QBasePage.BindTitleFontSize(this));
-            Map["#标题颜色"] = new Expr(TP.Method, new QBasePage.BindTitleColor(this));
-            Map["#背景色"] = new Expr(TP.Method, new QBasePage.BindBackgroundColor(this));
+            Map["#标题"] = new Expr(TP.Prop, new QBasePage.BindTitle(this));
+            Map["#标题字号"] = new Expr(TP.Prop, new QBasePage.BindTitleFontSize(this));
+            Map["#标题颜色"] = new Expr(TP.Prop, new QBasePage.BindTitleColor(this));
+            Map["#背景色"] = new Expr(TP.Prop, new QBasePage.BindBackgroundColor(this));
             Map.Remove("#宽");
             Map.Remove("#高");
             Map.Remove("#X");
@@ -78,18 +73,18 @@ namespace SolriVex.GUI
 
         public QBaseView()
         {
-            Map["#名"] = new Expr(TP.Method, new BindName(this));
-            Map["#类"] = new Expr(TP.Method, new BindClass(this));
-            Map["#宽"] = new Expr(TP.Method, new BindWidth(this));
-            Map["#高"] = new Expr(TP.Method, new BindHeight(this));
-            Map["#背景色"] = new Expr(TP.Method, new BindBackground(this));
-            Map["#X"] = new Expr(TP.Method, new BindX(this));
-            Map["#Y"] = new Expr(TP.Method, new BindY(this));
-            Map["#Z"] = new Expr(TP.Method, new BindZ(this));
-            Map["#横向对齐"] = new Expr(TP.Method, new BindHorizontalOptions(this));
-            Map["#纵向对齐"] = new Expr(TP.Method, new BindVerticalOptions(this));
-            Map["#Z"] = new Expr(TP.Method, new BindZ(this));
-            Map["@点击命令"] = new Expr(TP.Method, new BindTapped(this));
+            Map["#名"] = new Expr(TP.Prop, new BindName(this));
+            Map["#类"] = new Expr(TP.Prop, new BindClass(this));
+            Map["#宽"] = new Expr(TP.Prop, new BindWidth(this));
+            Map["#高"] = new Expr(TP.Prop, new BindHeight(this));
+            Map["#背景色"] = new Expr(TP.Prop, new BindBackground(this));
+            Map["#X"] = new Expr(TP.Prop, new BindX(this));
+            Map["#Y"] = new Expr(TP.Prop, new BindY(this));
+            Map["#Z"] = new Expr(TP.Prop, new BindZ(this));
+            Map["#横向对齐"] = new Expr(TP.Prop, new BindHorizontalOptions(this));
+            Map["#纵向对齐"] = new Expr(TP.Prop, new BindVerticalOptions(this));
+            Map["#Z"] = new Expr(TP.Prop, new BindZ(this));
+            Map["@点击命令"] = new Expr(TP.Prop, new BindTapped(this));
         }
 
         public void Init()
@@ -98,7 +93,7 @@ namespace SolriVex.GUI
             var tap = new TapGestureRecognizer();
             tap.Tapped += (s, e) =>
             {
-                if (TappedAction.Tp == TP.DelayFunc)
+                if (TappedAction.Tp == TP.Func)
                 {
                     TappedAction.Func().Run(new List<Expr>(), TappedAction.Func().BindCtx);
                 }

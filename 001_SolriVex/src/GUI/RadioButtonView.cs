@@ -1,9 +1,6 @@
-using CommunityToolkit.Maui.Converters;
-using CommunityToolkit.Maui.Extensions;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Layouts;
 using Microsoft.Maui.Graphics;
-using Microsoft.Maui.Controls.Compatibility;
 using Qing.Lang;
 using System;
 using System.Collections.Generic;
@@ -21,13 +18,13 @@ namespace SolriVex.GUI
             var radioButton = new RadioButton();
             Raw = radioButton;
 
-            Map["#文本"] = new Expr((TP)Qing.Lang.TP.Obj, new BindText(this), 0, "标准输入");
-            Map["#值"] = new Expr((TP)Qing.Lang.TP.Obj, new BindValue(this), 0, "标准输入");
-            Map["#选中"] = new Expr((TP)Qing.Lang.TP.Obj, new BindIsChecked(this), 0, "标准输入");
-            Map["#字号"] = new Expr((TP)Qing.Lang.TP.Obj, new BindFontSize(this), 0, "标准输入");
-            Map["#前景色"] = new Expr((TP)Qing.Lang.TP.Obj, new BindTextColor(this), 0, "标准输入");
-            Map["#圆角"] = new Expr((TP)Qing.Lang.TP.Obj, new BindCornerRadius(this), 0, "标准输入");
-            Map["@变更命令"] = new Expr((TP)Qing.Lang.TP.Obj, new BindChangedCommand(this), 0, "标准输入");
+            Map["#文本"] = new Expr((TP)Qing.Lang.TP.Prop, new BindText(this), 0, "标准输入");
+            Map["#值"] = new Expr((TP)Qing.Lang.TP.Prop, new BindValue(this), 0, "标准输入");
+            Map["#选中"] = new Expr((TP)Qing.Lang.TP.Prop, new BindIsChecked(this), 0, "标准输入");
+            Map["#字号"] = new Expr((TP)Qing.Lang.TP.Prop, new BindFontSize(this), 0, "标准输入");
+            Map["#前景色"] = new Expr((TP)Qing.Lang.TP.Prop, new BindTextColor(this), 0, "标准输入");
+            Map["#圆角"] = new Expr((TP)Qing.Lang.TP.Prop, new BindCornerRadius(this), 0, "标准输入");
+            Map["@变更命令"] = new Expr((TP)Qing.Lang.TP.Prop, new BindChangedCommand(this), 0, "标准输入");
 
             radioButton.CheckedChanged += (s, e) =>
             {

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Markup;
 using Microsoft.Maui.Layouts;
 using Qing.Lang;
 
@@ -8,11 +7,11 @@ namespace SolriVex.GUI {
         public ScrollPanelView() {
             var select = new ScrollView();
             Raw = select;
-            Map["#方向"] = new Expr(TP.OBJ, new BindOrientation(this), 0);
-            Map["#横滚动条可见"] = new Expr(TP.OBJ, new BindHorizontalScrollBarVisibility(this), 0);
-            Map["#纵滚动条可见"] = new Expr(TP.OBJ, new BindVerticalScrollBarVisibility(this), 0);
-            Map["#横偏移"] = new Expr(TP.OBJ, new BindScrollX(this), 0);
-            Map["#纵偏移"] = new Expr(TP.OBJ, new BindScrollY(this), 0);
+            Map["#方向"] = new Expr(TP.Prop, new BindOrientation(this), 0);
+            Map["#横滚动条可见"] = new Expr(TP.Prop, new BindHorizontalScrollBarVisibility(this), 0);
+            Map["#纵滚动条可见"] = new Expr(TP.Prop, new BindVerticalScrollBarVisibility(this), 0);
+            Map["#横偏移"] = new Expr(TP.Prop, new BindScrollX(this), 0);
+            Map["#纵偏移"] = new Expr(TP.Prop, new BindScrollY(this), 0);
         }
 
         public override bool AddChild(View element, int idx) {
@@ -54,17 +53,17 @@ namespace SolriVex.GUI {
             public override Expr Qget(Ctx ctx = null) {
                 var scroller = obj.Raw as ScrollView;
                 if (scroller.Orientation == ScrollOrientation.Horizontal) {
-                    return new Expr(TP.STR, "横向");
+                    return new Expr(TP.Str, "横向");
                 } else if (scroller.Orientation == ScrollOrientation.Vertical) {
-                    return new Expr(TP.STR, "纵向");
+                    return new Expr(TP.Str, "纵向");
                 } else if (scroller.Orientation == ScrollOrientation.Neither) {
-                    return new Expr(TP.STR, "无向");
+                    return new Expr(TP.Str, "无向");
                 }
-                return new Expr(TP.STR, "全向");
+                return new Expr(TP.Str, "全向");
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null) {
-                if (val.Tp == TP.STR) {
+                if (val.Tp == TP.Str) {
                     var scroller = obj.Raw as ScrollView;
                     if (val.Str() == "横向") {
                         scroller.Orientation = ScrollOrientation.Horizontal;
@@ -89,15 +88,15 @@ namespace SolriVex.GUI {
             public override Expr Qget(Ctx ctx = null) {
                 var scroller = obj.Raw as ScrollView;
                 if (scroller.HorizontalScrollBarVisibility == ScrollBarVisibility.Always) {
-                    return new Expr(TP.STR, "可见");
+                    return new Expr(TP.Str, "可见");
                 } else if (scroller.HorizontalScrollBarVisibility == ScrollBarVisibility.Never) {
-                    return new Expr(TP.STR, "隐藏");
+                    return new Expr(TP.Str, "隐藏");
                 }
-                return new Expr(TP.STR, "默认");
+                return new Expr(TP.Str, "默认");
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null) {
-                if (val.Tp == TP.STR) {
+                if (val.Tp == TP.Str) {
                     var scroller = obj.Raw as ScrollView;
                     if (val.Str() == "可见") {
                         scroller.HorizontalScrollBarVisibility = ScrollBarVisibility.Always;
@@ -119,15 +118,15 @@ namespace SolriVex.GUI {
             public override Expr Qget(Ctx ctx = null) {
                 var scroller = obj.Raw as ScrollView;
                 if (scroller.VerticalScrollBarVisibility == ScrollBarVisibility.Always) {
-                    return new Expr(TP.STR, "可见");
+                    return new Expr(TP.Str, "可见");
                 } else if (scroller.VerticalScrollBarVisibility == ScrollBarVisibility.Never) {
-                    return new Expr(TP.STR, "隐藏");
+                    return new Expr(TP.Str, "隐藏");
                 }
-                return new Expr(TP.STR, "默认");
+                return new Expr(TP.Str, "默认");
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null) {
-                if (val.Tp == TP.STR) {
+                if (val.Tp == TP.Str) {
                     var scroller = obj.Raw as ScrollView;
                     if (val.Str() == "可见") {
                         scroller.VerticalScrollBarVisibility = ScrollBarVisibility.Always;
@@ -149,7 +148,7 @@ namespace SolriVex.GUI {
 
             public override Expr Qget(Ctx ctx = null) {
                 var scroller = obj.Raw as ScrollView;
-                return new Expr(TP.INT, (int) scroller.ScrollX);
+                return new Expr(TP.Int, (int) scroller.ScrollX);
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null) {
@@ -162,7 +161,7 @@ namespace SolriVex.GUI {
 
             public override Expr Qget(Ctx ctx = null) {
                 var scroller = obj.Raw as ScrollView;
-                return new Expr(TP.INT, (int) scroller.ScrollY);
+                return new Expr(TP.Int, (int) scroller.ScrollY);
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null) {

@@ -5,11 +5,8 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Layouts;
 using Microsoft.Maui.Graphics.Text;
 using Microsoft.Maui.Graphics;
-using CommunityToolkit.Maui;
 using Microsoft.Maui.Controls.Shapes;
 using CommunityToolkit.Maui.Markup;
-using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Core;
 using Microsoft.Maui.Storage;
 #if ANDROID
 using Android.Hardware;
@@ -106,7 +103,7 @@ namespace SolriVex.GUI{
 			return (obj as QBaseView).TappedAction;
 		}
 		public override Expr Gset(Expr val, Ctx ctx = null){
-			if(val.Tp == TP.Tuple)
+			if(val.Tp == TP.Func)
 			{
 			    (obj as QBaseView).TappedAction = val;
 			}

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Markup;
 using Microsoft.Maui.Layouts;
 using Qing.Lang;
 
@@ -10,14 +9,14 @@ namespace SolriVex.GUI {
             @switch.ThumbColor = Color.Parse("#CCC");
             @switch.OnColor = Color.Parse("#33CC99");
             Raw = @switch;
-            Map["#选中"] = new Expr(TP.OBJ, new BindIsToggled(this), 0);
-            Map["#开颜色"] = new Expr(TP.OBJ, new BindOnColor(this), 0);
-            Map["#关颜色"] = new Expr(TP.OBJ, new BindThumbColor(this), 0);
-            Map["@变更命令"] = new Expr(TP.OBJ, new BindChangedCommand(this), 0);
+            Map["#选中"] = new Expr(TP.Prop, new BindIsToggled(this), 0);
+            Map["#开颜色"] = new Expr(TP.Prop, new BindOnColor(this), 0);
+            Map["#关颜色"] = new Expr(TP.Prop, new BindThumbColor(this), 0);
+            Map["@变更命令"] = new Expr(TP.Prop, new BindChangedCommand(this), 0);
 
             @switch.Toggled += (s, e) => {
-                if (ChangedCommand.Tp == TP.FUNCTION) {
-                    ChangedCommand.Func().Run(new List<Expr>() { new Expr(TP.BOOL, e.Value) }, ChangedCommand.Func().BindCtx);
+                if (ChangedCommand.Tp == TP.Func) {
+                    ChangedCommand.Func().Run(new List<Expr>() { new Expr(TP.Bool, e.Value) }, ChangedCommand.Func().BindCtx);
                 }
             };
         }
@@ -26,7 +25,7 @@ namespace SolriVex.GUI {
             }
 
             public override Expr Qget(Ctx ctx = null) {
-                return new Expr(TP.BOOL, (obj.Raw as Microsoft.Maui.Controls.Switch).IsToggled);
+                return new Expr(TP.Bool, (obj.Raw as Microsoft.Maui.Controls.Switch).IsToggled);
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null) {
@@ -39,12 +38,12 @@ namespace SolriVex.GUI {
             }
 
             public override Expr Qget(Ctx ctx = null) {
-                return new Expr(TP.STR, (obj.Raw as Microsoft.Maui.Controls.Switch).OnColor.ToHex());
+                return new Expr(TP.Str, (obj.Raw as Microsoft.Maui.Controls.Switch).OnColor.ToHex());
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null) {
                 var switcher = obj.Raw as Microsoft.Maui.Controls.Switch;
-                if (val.Tp == TP.STR) {
+                if (val.Tp == TP.Str) {
                     switcher.OnColor = Color.Parse(val.Str());
                 } else {
                     throw new Exception("开关按钮的开颜色必须为字符串");
@@ -57,12 +56,12 @@ namespace SolriVex.GUI {
             }
 
             public override Expr Qget(Ctx ctx = null) {
-                return new Expr(TP.STR, (obj.Raw as Microsoft.Maui.Controls.Switch).ThumbColor.ToHex());
+                return new Expr(TP.Str, (obj.Raw as Microsoft.Maui.Controls.Switch).ThumbColor.ToHex());
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null) {
                 var switcher = obj.Raw as Microsoft.Maui.Controls.Switch;
-                if (val.Tp == TP.STR) {
+                if (val.Tp == TP.Str) {
                     switcher.ThumbColor = Color.Parse(val.Str());
                 } else {
                     throw new Exception("开关按钮的关颜色必须为字符串");
@@ -81,7 +80,7 @@ namespace SolriVex.GUI {
 
             public override Expr Gset(Expr val, Ctx ctx = null) {
                 SwitchView self = (obj as SwitchView);
-                if (val.Tp == TP.FUNCTION) {
+                if (val.Tp == TP.Func) {
                     self.ChangedCommand = val;
                 } else {
                     throw new Exception("开关按钮的变更命令必须为函数");

@@ -16,6 +16,6 @@ internal class StartTurtleBoard : Native {
         while (!finish) {
             Thread.Sleep(50);
         }
-        return new Expr(TP.TrueT, true);
+        return new Expr(TP.Bool, true);
     }
 }

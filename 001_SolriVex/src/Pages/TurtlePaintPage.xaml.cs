@@ -21,11 +21,11 @@ public partial class TurtlePaintPage : ContentPage {
 		turtle.Map["@隐藏"] = new Expr( new TurtleHide() );
 		turtle.Map["@显示"] = new Expr( new TurtleShow() );
 		turtle.Map["@清空"] = new Expr( new TurtleClear() );
-		turtle.Map["#颜色"] = new Expr( TP.Gut, new BindColor(turtle) );
-		turtle.Map["#角度"] = new Expr(TP.Gut, new BindAngle(turtle ) );
-		turtle.Map["#坐标"] = new Expr( TP.Gut, new BindXY(turtle ) );
-		turtle.Map["#线宽"] = new Expr( TP.Gut, new BindStoreWidth(turtle) );
-		turtle.Map["#显示动画"] = new Expr( TP.Gut, new BindShowAnimate(turtle) );
+		turtle.Map["#颜色"] = new Expr( TP.Prop, new BindColor(turtle) );
+		turtle.Map["#角度"] = new Expr(TP.Prop, new BindAngle(turtle ) );
+		turtle.Map["#坐标"] = new Expr( TP.Prop, new BindXY(turtle ) );
+		turtle.Map["#线宽"] = new Expr( TP.Prop, new BindStoreWidth(turtle) );
+		turtle.Map["#显示动画"] = new Expr( TP.Prop, new BindShowAnimate(turtle) );
 		Env.UsrCtx.PutNow( "#小乌龟", new Expr(TP.Obj, turtle) );
 	}
 	public float r = 0;
@@ -573,7 +573,7 @@ public partial class TurtlePaintPage : ContentPage {
 		public BindXY( Obj obj ) : base( obj ) {
 		}
 		public override Expr Qget(Qing.Lang.Ctx ctx=null) {
-			return new Expr(TP.Array, 0 ,
+			return new Expr(TP.Arr, 0 ,
 				new List<Expr>(){
 					new Expr(TP.Int, (int)(obj.Raw as TurtlePaintPage).currPos.Item1),
 					new Expr(TP.Int, (int)(obj.Raw as TurtlePaintPage).currPos.Item2)
@@ -582,7 +582,7 @@ public partial class TurtlePaintPage : ContentPage {
 		}
 
 		public override Expr Gset( Expr val, Ctx ctx = null ) {
-			if ( val.Tp == TP.Array && val.List.Count>=2 && val.List[0].Tp == TP.Int&&val.List[1].Tp==TP.Int) {
+			if ( val.Tp == TP.Arr && val.List.Count>=2 && val.List[0].Tp == TP.Int&&val.List[1].Tp==TP.Int) {
 				( obj.Raw as TurtlePaintPage ).currPos = (val.List[0].Int(),val.List[1].Int())!;
 				Microsoft.Maui.ApplicationModel.MainThread.BeginInvokeOnMainThread( () => {
 					var x = val.List[0].Int()-15;

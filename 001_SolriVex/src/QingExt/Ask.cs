@@ -11,7 +11,7 @@ internal class Ask: Native {
         if (args.Count == 0) {
             return Expr.Err("获取输入函数调用参数不足");
         }
-        if (args[0].Tp != TP.StrT) {
+        if (args[0].Tp != TP.Str) {
             return Expr.Err("获取输入函数提示文本必须为字符串");
         }
         Color lineEntryColorBeforePwd = null;
@@ -37,6 +37,6 @@ internal class Ask: Native {
             //回填进控制台
             MainPage.Instance.ConsoleShow(rs, 1);
         }
-        return new Expr(TP.StrT, rs);
+        return new Expr(TP.Str, rs);
     }
 }
