@@ -125,6 +125,7 @@ public partial class MainPage : ContentPage
         if(G.ReadingInput){
             G.CommandLineInput=code;
             G.ReadingInput=false;
+            RunBtn.IsEnabled=false;
             LineEntry.Text="";
             LineEntry.CursorPosition=0;
             SymbolBox.IsVisible=false;
