@@ -192,6 +192,7 @@ namespace SolriVex.GUI
                 vew = new ScrollPanelView();
             }
             if (vew == null) throw new Exception("无法识别的标签--" + nm.Str());
+            vew.Init();
             //设置控件元素
             if (vew.Raw is Microsoft.Maui.Controls.View && !(vew.Raw is Microsoft.Maui.Controls.Layout))
             {

@@ -98,6 +98,7 @@ namespace SolriVex.GUI
                     TappedAction.Func().Run(new List<Expr>(), TappedAction.Func().BindCtx);
                 }
             };
+            view.GestureRecognizers.Add(tap);
         }
     }
 

@@ -21,6 +21,7 @@ namespace SolriVex.GUI
             Map["#文本"] = new Expr((TP)Qing.Lang.TP.Prop, new BindText(this), 0, "标准输入");
             Map["#值"] = new Expr((TP)Qing.Lang.TP.Prop, new BindValue(this), 0, "标准输入");
             Map["#选中"] = new Expr((TP)Qing.Lang.TP.Prop, new BindIsChecked(this), 0, "标准输入");
+            Map["#组名"] = new Expr((TP)Qing.Lang.TP.Prop, new BindGroupName(this), 0, "标准输入");
             Map["#字号"] = new Expr((TP)Qing.Lang.TP.Prop, new BindFontSize(this), 0, "标准输入");
             Map["#前景色"] = new Expr((TP)Qing.Lang.TP.Prop, new BindTextColor(this), 0, "标准输入");
             Map["#圆角"] = new Expr((TP)Qing.Lang.TP.Prop, new BindCornerRadius(this), 0, "标准输入");
