@@ -18,6 +18,7 @@ namespace CommunityToolkit.Maui.Markup
             return view;
         }
 
+        // -1 is AbsoluteLayout.AutoSize: without a size the view keeps its own.
         public static T LayoutBounds<T>(this T view, double x, double y, double width = -1, double height = -1) where T : BindableObject
         {
             AbsoluteLayout.SetLayoutBounds(view, new Rect(x, y, width, height));
