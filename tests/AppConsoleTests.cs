@@ -161,7 +161,12 @@ public class AppConsoleTests
     {
         var (bubbles, _) = Type("#名 = @获取输入【“名字？”】", "小青", "#名");
         Assert.Equal(new[] { (1, "#名 = @获取输入【“名字？”】"), (0, "名字？"), (1, "小青"), (0, "小青"), (1, "#名"), (0, "小青") }, bubbles);
+        var entry = Find<Microsoft.Maui.Controls.Entry>("LineEntry");
+        var original = entry.TextColor;
+        var colors = new List<(bool OnMainThread, Microsoft.Maui.Graphics.Color Color)>();
+        entry.PropertyChanged += (s, e) => { if (e.PropertyName == "TextColor") colors.Add((Phone.PhoneHost.Current.IsMainThread, entry.TextColor)); };
         (bubbles, _) = Type("@获取输入【“密码？”，真】", "123");
+        Assert.Equal(new[] { (true, Microsoft.Maui.Graphics.Colors.White), (true, original) }, colors);
         Assert.DoesNotContain((1, "123"), bubbles);
         Assert.Equal("密码？\n123", bubbles[^1].Text);
     }

@@ -20,6 +20,17 @@ public class AppTurtleTests
     }
 
     [Fact]
+    public void EachTurtleCommandStartsWhereTheOneBeforeEnded()
+    {
+        Type("@启动画板【】", "#小乌龟#显示动画 = 假");
+        Handset.Post(() => Thread.Sleep(1500));
+        var seen = QingHost.Run("#小乌龟@移动到【100，100】 #a = #小乌龟#坐标 #小乌龟@左转【90】 #小乌龟@前进【10】 #小乌龟@前往【90，100】 【#a，#小乌龟#坐标，#小乌龟#角度】").ToStr();
+        Handset.WaitIdle();
+        Assert.Equal("【【100，100】，【90，100】，135】", seen);
+        Handset.Invoke(() => Main.Navigation.PopAsync());
+    }
+
+    [Fact]
     public void PhotoPickerAddsPreviewsRemovesAndResizesTiles()
     {
         var gallery = Directory.CreateTempSubdirectory().FullName;
@@ -42,6 +53,14 @@ public class AppTurtleTests
         Handset.Invoke(() => Ui.Tap(ImageOf(0, 1)));
         Assert.Equal(2, Handset.Invoke(() => picker.FlexBox.Children.Count));
         Assert.Single(picker.Files);
+        var columns = Handset.Invoke(() =>
+        {
+            Microsoft.Maui.ILayout flex = picker.FlexBox;
+            flex.CrossPlatformMeasure(300, double.PositiveInfinity);
+            flex.CrossPlatformArrange(new Microsoft.Maui.Graphics.Rect(0, 0, 300, 400));
+            return picker.FlexBox.Children.Cast<Microsoft.Maui.Controls.View>().Select(v => v.Frame.X).Distinct().Count();
+        });
+        Assert.Equal(2, columns);
         Handset.Invoke(() => picker.ItemHeight = 120);
         Assert.All(Handset.Invoke(() => picker.FlexBox.Children.Cast<Microsoft.Maui.Controls.View>().Select(v => v.HeightRequest).ToList()), h => Assert.Equal(120, h));
         Handset.Invoke(() => Main.Navigation.PopAsync());

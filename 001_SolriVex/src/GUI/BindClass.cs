@@ -17,7 +17,7 @@ namespace SolriVex.GUI
             var clssExpr = val; if (val.Tp != TP.Brace) clssExpr = clssExpr.Eval(ctx);
             if (clssExpr.Tp == TP.Brace)
             {
-                (obj as QBaseView).classs = val.List[1].ToStr();
+                (obj as QBaseView).classs = (val.Tp == TP.Brace ? val : val.List[1]).ToStr();
                 foreach (var p in clssExpr.List)
                 {
                     if (p.Tp == TP.Op)

@@ -57,6 +57,7 @@ class ButtonView : QBaseView
         public override Expr Qget(Ctx? ctx = null)
         {
             dynamic btn = obj;
+            if (btn.Raw.TextColor == null) return Expr.NoneExpr;
             var ret = new Expr(TP.Str, (btn.Raw.TextColor as Microsoft.Maui.Graphics.Color).ToHex());
             return ret;
         }

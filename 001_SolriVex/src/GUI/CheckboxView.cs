@@ -43,6 +43,7 @@ class CheckBoxView : QBaseView
         public override Expr Qget(Ctx? ctx = null)
         {
             dynamic btn = obj;
+            if (btn.Raw.Color == null) return Expr.NoneExpr;
             var ret = new Expr(TP.Str, (btn.Raw.Color as Microsoft.Maui.Graphics.Color).ToHex());
             return ret;
         }

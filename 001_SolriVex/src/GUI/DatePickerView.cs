@@ -78,6 +78,7 @@ namespace SolriVex.GUI {
             }
 
             public override Expr Qget(Ctx ctx = null) {
+                if ((obj.Raw as DatePicker).TextColor == null) return Expr.NoneExpr;
                 return new Expr(TP.Str, (obj.Raw as DatePicker).TextColor.ToHex());
             }
 

@@ -85,6 +85,7 @@ namespace SolriVex.GUI
             public override Expr Qget(Ctx ctx = null)
             {
                 TP tp = TP.Str;
+                if ((this.obj.Raw as Entry).TextColor == null) return Expr.NoneExpr;
                 return new Expr(tp, (this.obj.Raw as Entry).TextColor.ToHex());
             }
 

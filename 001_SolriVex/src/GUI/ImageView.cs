@@ -22,6 +22,7 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx? ctx = null)
             {
+                if ((obj.Raw as Microsoft.Maui.Controls.Image).Source == null) return Expr.NoneExpr;
                 return new Expr(TP.Str, ((obj.Raw as Microsoft.Maui.Controls.Image).Source).ToString());
             }
             public override Expr Gset(Expr val, Ctx? ctx = null)

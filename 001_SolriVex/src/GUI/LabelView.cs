@@ -64,6 +64,7 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx? ctx = null)
             {
+                if ((obj.Raw as Microsoft.Maui.Controls.Label).TextColor == null) return Expr.NoneExpr;
                 return new Expr(TP.Str, (obj.Raw as Microsoft.Maui.Controls.Label).TextColor.ToHex());
 
             }

@@ -90,6 +90,7 @@ internal class PickerView : QBaseView
         public override Expr Qget(Ctx ctx = null)
         {
             var t = TP.Str;
+            if (((obj as dynamic).Raw as Picker).TitleColor == null) return Expr.NoneExpr;
             return new Expr(t, ((obj as dynamic).Raw as Picker).TitleColor.ToHex());
         }
 
@@ -112,6 +113,7 @@ internal class PickerView : QBaseView
         public override Expr Qget(Ctx ctx = null)
         {
             var t = TP.Str;
+            if (((obj as dynamic).Raw as Picker).TextColor == null) return Expr.NoneExpr;
             return new Expr(t, ((obj as dynamic).Raw as Picker).TextColor.ToHex());
         }
 

@@ -113,6 +113,7 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
+                if ((obj.Raw as QBasePage).TitleLable.TextColor == null) return Expr.NoneExpr;
                 var tp = TP.Str;
                 return new(tp, (obj.Raw as QBasePage).TitleLable.TextColor.ToHex());
             }

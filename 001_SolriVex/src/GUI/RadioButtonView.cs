@@ -147,6 +147,7 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
+                if ((this.obj.Raw as RadioButton).TextColor == null) return Expr.NoneExpr;
                 return new Expr(Qing.Lang.TP.Str, (this.obj.Raw as RadioButton).TextColor.ToHex(), 0, "标准输入");
             }
 

@@ -38,6 +38,7 @@ namespace SolriVex.GUI {
             }
 
             public override Expr Qget(Ctx ctx = null) {
+                if ((obj.Raw as Microsoft.Maui.Controls.Switch).OnColor == null) return Expr.NoneExpr;
                 return new Expr(TP.Str, (obj.Raw as Microsoft.Maui.Controls.Switch).OnColor.ToHex());
             }
 
@@ -56,6 +57,7 @@ namespace SolriVex.GUI {
             }
 
             public override Expr Qget(Ctx ctx = null) {
+                if ((obj.Raw as Microsoft.Maui.Controls.Switch).ThumbColor == null) return Expr.NoneExpr;
                 return new Expr(TP.Str, (obj.Raw as Microsoft.Maui.Controls.Switch).ThumbColor.ToHex());
             }
 

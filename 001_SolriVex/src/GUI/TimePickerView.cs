@@ -79,6 +79,7 @@ namespace SolriVex.GUI {
             }
 
             public override Expr Qget(Ctx ctx = null) {
+                if ((obj.Raw as TimePicker).TextColor == null) return Expr.NoneExpr;
                 return new Expr(TP.Str, (obj.Raw as TimePicker).TextColor.ToHex());
             }
 

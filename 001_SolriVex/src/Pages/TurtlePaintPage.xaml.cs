@@ -57,11 +57,11 @@ public partial class TurtlePaintPage : ContentPage {
 			}
 			var p = ( obj.Raw as TurtlePaintPage );
 			var t = p.Turtle;
+			p.prePos = p.currPos;
+			p.currPos.Item1 = args[0].Int();
+			p.currPos.Item2 = args[1].Int();
 			MainThread.BeginInvokeOnMainThread(()=>{
-				p.prePos = p.currPos;
-				p.currPos.Item1 = args[0].Int();
-				p.currPos.Item2 = args[1].Int();
-				t.LayoutBounds(p.currPos.Item1 - 15, p.currPos.Item2 - 15, 30,30);
+				t.LayoutBounds(args[0].Int() - 15, args[1].Int() - 15, 30,30);
 			});
 			return new Expr( TP.Bool, true );
 		}
@@ -122,17 +122,15 @@ public partial class TurtlePaintPage : ContentPage {
 							await Task.Delay( 120 );
 						}
 					} else {
+						var (pre, nx, ny) = ( p.prePos, p.currPos.Item1 + difX, p.currPos.Item2 + difY );
+						p.currPos = ( nx, ny );
 						MainThread.BeginInvokeOnMainThread( () => {
-							p.prePos = p.currPos;
-							var nx = p.currPos.Item1 + difX;
-							var ny = p.currPos.Item2 + difY;
-							p.currPos = ( nx, ny );
-							t.LayoutBounds( p.currPos.Item1 - 15, p.currPos.Item2 - 15, 30, 30 );
+							t.LayoutBounds( nx - 15, ny - 15, 30, 30 );
 							if(willDraw){
 								b.Add( new Polyline() {
 									Points = new Microsoft.Maui.Controls.PointCollection(){
-										new Point(p.prePos.Item1,p.prePos.Item2),
-										new Point(p.currPos.Item1,p.currPos.Item2)
+										new Point(pre.Item1,pre.Item2),
+										new Point(nx,ny)
 									},
 									Stroke = p.color,
 									StrokeThickness = p.storeWidth
@@ -182,7 +180,7 @@ public partial class TurtlePaintPage : ContentPage {
 			var difY = distY - p.currPos.Item2;
 			var distance = Math.Sqrt( Math.Pow( difX, 2 ) + Math.Pow( difY, 2 ) );
 			var times = (int)Math.Ceiling( distance / 3.0 );
-			var difAngle = (float)(Math.Atan( difY * 1.0 / difX ) / 2 / Math.PI * 360 );//rotate angle
+			var difAngle = (float)(Math.Atan2( difY, difX ) / 2 / Math.PI * 360 ) - p.r;//rotate angle
 			var atimes = (int)Math.Ceiling(Math.Abs(difAngle) /4);
 			p.prePos = p.currPos;
 			p.moving = true;
@@ -200,8 +198,8 @@ public partial class TurtlePaintPage : ContentPage {
 							rotateAngle = originAngle + ( ( difAngle ) *i/ atimes );
 							MainThread.BeginInvokeOnMainThread( () => {
 								t.Source = "gui" + p.imgIdx + ".png";
-								t.Rotation = p.r+90;
 								p.r = rotateAngle % 360;
+								t.Rotation = p.r+90;
 							} );
                             await Task.Delay( 120 );
 							i++;
@@ -235,17 +233,17 @@ public partial class TurtlePaintPage : ContentPage {
 							await Task.Delay( 120 );
 						}
 					} else {
+						var (pre, r) = ( p.prePos, ( p.r + difAngle ) % 360 );
+						p.currPos = (distX,distY);
+						p.r = r;
 						MainThread.BeginInvokeOnMainThread( () => {
-                            p.currPos = (distX,distY);
-                            t.LayoutBounds( p.currPos.Item1 - 15, p.currPos.Item2 - 15, 30, 30 );
-                            p.r = p.r + difAngle;
-                            p.r = p.r % 360;
-                            t.Rotation = p.r + 90;
+                            t.LayoutBounds( distX - 15, distY - 15, 30, 30 );
+                            t.Rotation = r + 90;
                             if (willDraw){
 								b.Add( new Polyline() {
 									Points = new Microsoft.Maui.Controls.PointCollection(){
-										new Point(p.prePos.Item1,p.prePos.Item2),
-										new Point(p.currPos.Item1,p.currPos.Item2)
+										new Point(pre.Item1,pre.Item2),
+										new Point(distX,distY)
 									},
 									Stroke = p.color,
 									StrokeThickness = p.storeWidth
@@ -379,12 +377,12 @@ public partial class TurtlePaintPage : ContentPage {
 					if ( p.showAnimate ) {
 					
 						float originAngle = p.r;
-						while(rotateAngle> endAngle){
+						while(Math.Abs(rotateAngle) < Math.Abs(endAngle)){
 							if(!p.alive) {
 								break;
 							}
-							rotateAngle -= 4;
-							if( rotateAngle < endAngle) {
+							rotateAngle += 4 * Math.Sign(endAngle);
+							if( Math.Abs(rotateAngle) > Math.Abs(endAngle)) {
 								rotateAngle = endAngle;
                             }
 							p.r = originAngle + rotateAngle;
@@ -398,10 +396,10 @@ public partial class TurtlePaintPage : ContentPage {
 							await Task.Delay( 120 );
 						}
 					} else {
+						var r = p.r +endAngle;
+						p.r = r%360;
 						MainThread.BeginInvokeOnMainThread( () => {
-							p.r = p.r +endAngle;
-							t.Rotation = p.r+90;
-							p.r = p.r%360;
+							t.Rotation = r+90;
 							return;
 						} );
 					}
@@ -450,12 +448,12 @@ public partial class TurtlePaintPage : ContentPage {
 					if ( p.showAnimate ) {
 					
 						float originAngle = p.r;
-						while(rotateAngle<endAngle){
+						while(Math.Abs(rotateAngle) < Math.Abs(endAngle)){
 							if(!p.alive) {
 								break;
 							}
-							rotateAngle += 4;
-							if( rotateAngle >endAngle) {
+							rotateAngle += 4 * Math.Sign(endAngle);
+							if( Math.Abs(rotateAngle) > Math.Abs(endAngle)) {
 								rotateAngle = endAngle;
                             }
 							p.r = originAngle + rotateAngle;
@@ -469,10 +467,10 @@ public partial class TurtlePaintPage : ContentPage {
 							await Task.Delay( 120 );
 						}
 					} else {
+						var r = p.r +endAngle;
+						p.r = r%360;
 						MainThread.BeginInvokeOnMainThread( () => {
-							p.r = p.r +endAngle;
-							t.Rotation = p.r+90;
-							p.r = p.r%360;
+							t.Rotation = r+90;
 							return;
 						} );
 					}

@@ -17,7 +17,7 @@ internal class Ask: Native {
         Color lineEntryColorBeforePwd = null;
         if (args.Count > 1 && args[1].ToBool()) {
             lineEntryColorBeforePwd = MainPage.Instance.GetLineEntry().TextColor;
-            MainPage.Instance.GetLineEntry().TextColor = Colors.White;
+            MainThread.BeginInvokeOnMainThread(() => MainPage.Instance.GetLineEntry().TextColor = Colors.White);
         }
         //先打印提示文本
         MainPage.Instance.ConsoleShow(args[0].Str());
@@ -32,7 +32,7 @@ internal class Ask: Native {
         string rs = G.CommandLineInput;
         G.CommandLineInput = "";
         if (args.Count > 1 && args[1].ToBool()) {
-            MainPage.Instance.GetLineEntry().TextColor = lineEntryColorBeforePwd;
+            MainThread.BeginInvokeOnMainThread(() => MainPage.Instance.GetLineEntry().TextColor = lineEntryColorBeforePwd);
         } else {
             //回填进控制台
             MainPage.Instance.ConsoleShow(rs, 1);

@@ -105,7 +105,7 @@ public partial class EditorBoxView : ContentView
         {
             if (codeHistory.Count > 0)
             {
-                IsSetBack = true;
+                IsSetBack = CodeEditor.Text != codeHistory[^1];
                 CodeEditor.Text = codeHistory[^1];
                 CodeEditor.CursorPosition = cursorHistory[^1];
                 codeHistory.RemoveAt(codeHistory.Count - 1);

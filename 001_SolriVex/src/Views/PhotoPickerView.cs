@@ -72,7 +72,7 @@ public class PhotoPickerView : ContentView
 	{
 		HorizontalOptions = LayoutOptions.FillAndExpand;
 		FlexBox.HorizontalOptions = LayoutOptions.FillAndExpand;
-		FlexBox.Direction = FlexDirection.Column;
+		FlexBox.Direction = FlexDirection.Row;
 		FlexBox.Wrap = FlexWrap.Wrap;
 		FlexBox.FlowDirection= FlowDirection.LeftToRight;
 
