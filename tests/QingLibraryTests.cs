@@ -64,6 +64,8 @@ public class QingLibraryTests
         Assert.Equal("{\"a\": 1}", Eval("@转Json【@解析Json【“{\"a\": 1}”】】"));
         Assert.Equal("[1, \"b\\n\", true]", Eval("@转Json【【1，“b\\n”，真】】"));
         Assert.Equal("解析Json函数参数错误", Eval("@解析Json【1】"));
+        Assert.Equal("[[1, 2], [], {\"a\": \"x,y:z\", \"b\": {\"c\": [3]}}]", Eval("@转Json【@解析Json【“ [[1, 2], [], {\"a\": \"x,y:z\", \"b\": {\"c\": [3]}}]”】】"));
+        Assert.Equal("真", Eval("#a = 【“q\\\"x\\ny”，真，假，空】 @解析Json【@转Json【#a】】 == #a"));
     }
 
     [Theory]
@@ -76,6 +78,10 @@ public class QingLibraryTests
     [InlineData("@切片【【1，2，3】，1，2】", "【2，3】")]
     [InlineData("@切片【“abc”，5】", "切片函数的范围参数越界")]
     [InlineData("@取出【1】", "取出函数参数不足")]
+    [InlineData("@替换【【1，2，1，2】，【1，2】，【9】】", "【9，9】")]
+    [InlineData("@替换【【1，1】，1，【2，3】】", "【2，3，2，3】")]
+    [InlineData("@替换【“ab”，“”，“”】", "ab")]
+    [InlineData("@范围【1，5，0】", "范围函数参数错误")]
     public void CollectionsChangeAndSearch(string code, string expected)
     {
         Assert.Equal(expected, Eval(code));
@@ -117,6 +123,7 @@ public class QingLibraryTests
         Assert.Equal("2024-05-06", Eval("#时间@格式化【#时间@创建【“2024-05-06 10:00”】，“yyyy-MM-dd”】"));
         Assert.Equal(DateTime.Now.Year.ToString(), Eval("#时间@格式化【#时间@系统【】，“yyyy”】"));
         Assert.Equal("时间·格式化函数参数错误", Eval("#时间@格式化【1】"));
+        Assert.Equal("时间·创建函数参数错误", Eval("#时间@创建【“不是日期”】"));
     }
 
     [Fact]
@@ -131,6 +138,11 @@ public class QingLibraryTests
             Assert.True(Run("#k").Int() > 0);
             Assert.Equal("50", Run("#t#间隔").ToStr());
             Assert.Equal("创建定时器的参数类型错误", Run("@创建定时器【“a”，1】").ToStr());
+            ThreadPool.SetMinThreads(8, 8); // as on a phone, ticks need not wait for a free thread
+            Run("#在 = 0 #重叠 = 假 #t = @创建定时器【5，｛ #在 = #在 + 1 如果【#在 > 1】｛ #重叠 = 真 ｝ #i = 0 循环【#i < 2000】｛ #i = #i + 1 ｝ #在 = #在 - 1 ｝】 #t@启动【】");
+            Thread.Sleep(500);
+            Run("#t@停止【】");
+            Assert.Equal("假", Run("#重叠").ToStr());
         }
     }
 
@@ -178,6 +190,9 @@ public class QingLibraryTests
             Assert.Equal("真", Run("#服@停止【】").ToStr());
             Assert.Contains("套接字绑定端口失败", Run("#服@绑定【“x”】").ToStr());
             Run("#客@关闭【】 #服@关闭【】");
+            Run($"#收 = @创建套接字【“udp”】 #收@绑定【“127.0.0.1:{port}”】 #发 = @创建套接字【“udp”】 #发@连接【“127.0.0.1:{port}”】 #发@发送【“嗨”】");
+            Assert.Equal("嗨", Encoding.UTF8.GetString(Run("#收@接收【】").Bin()));
+            Run("#收@关闭【】 #发@关闭【】");
         }
     }
 }

@@ -46,7 +46,7 @@ namespace Qing.Lang
             {
                 if (u.Father.Father == null)
                 {
-                    u.Map[k] = v; // 把声明变量放在全局上下文
+                    u.Map[k] = v.Dup(); // 把声明变量放在全局上下文
                     return;
                 }
                 else

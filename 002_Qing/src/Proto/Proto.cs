@@ -41,18 +41,20 @@ namespace Qing.Proto
         }
 
         /// <summary>
-        /// 协议，暂时只能是tcp
+        /// 协议，tcp或udp
         /// </summary>
         /// <param name="protocol"></param>
         /// <returns></returns>
         public static Socket NewSocket(string protocol)
         {
             ProtocolType protocolType = ProtocolType.Tcp;
+            SocketType socketType = SocketType.Stream;
             if (protocol == "udp" || protocol == "UDP" || protocol == "Udp")
             {
                 protocolType = ProtocolType.Udp;
+                socketType = SocketType.Dgram;
             }
-            return new Socket(AddressFamily.InterNetwork, SocketType.Stream, protocolType);
+            return new Socket(AddressFamily.InterNetwork, socketType, protocolType);
         }
 
         public void init(Ctx ctx)
@@ -217,7 +219,7 @@ namespace Qing.Proto
                                 socket.Close();
                                 break;
                             }
-
+                            continue;
                         }
                         else
                         {
@@ -500,6 +502,10 @@ namespace Qing.Proto
                 if (length <= 0)
                 {
                     str.Remove(args[0].Int(), str.Length - args[0].Int());
+                }
+                else if (args[0].Int() + length > str.Length)
+                {
+                    return Expr.Err("缓冲字符串@移除 方法的长度参数越界", path: "标准输入");
                 }
                 else
                 {

@@ -12,6 +12,7 @@ namespace Qing.Proto
         public bool IgnoreErr { get; set; } = true;
 
         public List<Expr> defaultTimeUpArgs = new List<Expr>();
+        readonly object busy = new object();
 
         public TimerObj(int span, Expr body, bool ignoreErr = true)
         {
@@ -32,27 +33,36 @@ namespace Qing.Proto
 
         void TimerUp(object sender, System.Timers.ElapsedEventArgs e)
         {
-            var timer = (System.Timers.Timer)Raw;
-            Ctx ctx = null;
-            Expr expr = Expr.NoneExpr;
-            if (Body.Tp == TP.Brace)
+            // 上一次还没执行完时跳过这一次，免得两个线程同时在同一个上下文里执行
+            if (!System.Threading.Monitor.TryEnter(busy)) return;
+            try
             {
-                ctx = Body.Ctx();
-                expr = Expr.EvalExprs(Body.List, ctx);
-            }
-            else if (Body.Tp == TP.Func)
-            {
-                var func = Body.Func();
-                ctx = func.BindCtx;
-                expr = func.Run(defaultTimeUpArgs, ctx);
-            }
-            if (expr.Tp == TP.Err)
-            {
-                Env.LibCtx.GetNow("@显示").Native().Run(new List<Expr>() { expr }, ctx);
-                if (!IgnoreErr)
+                var timer = (System.Timers.Timer)Raw;
+                Ctx ctx = null;
+                Expr expr = Expr.NoneExpr;
+                if (Body.Tp == TP.Brace)
                 {
-                    timer.Stop();
+                    ctx = Body.Ctx();
+                    expr = Expr.EvalExprs(Body.List, ctx);
                 }
+                else if (Body.Tp == TP.Func)
+                {
+                    var func = Body.Func();
+                    ctx = func.BindCtx;
+                    expr = func.Run(defaultTimeUpArgs, ctx);
+                }
+                if (expr.Tp == TP.Err)
+                {
+                    Env.LibCtx.GetNow("@显示").Native().Run(new List<Expr>() { expr }, ctx);
+                    if (!IgnoreErr)
+                    {
+                        timer.Stop();
+                    }
+                }
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(busy);
             }
         }
 

@@ -11,7 +11,7 @@ namespace Qing.Std
         {
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
-                var sp0 = path.Split('\\');
+                var sp0 = path.Split('\\', '/');
                 return sp0[sp0.Length - 1];
             }
             else

@@ -14,6 +14,7 @@ namespace Qing.Std
             var max = decimal.MinValue;
             if (args.Count > 0 && args[0].Tp == TP.Arr)
             {
+                if (args[0].List.Count == 0) return Expr.Err("#数学库@最大值函数参数不足");
                 var e0 = args[0].List;
                 for (; i < args[0].List.Count; i++)
                 {

@@ -9,6 +9,8 @@ namespace Qing.Std
         public static Random random = new Random(DateTime.Now.Millisecond);
         public override Expr Run(List<Expr> args, Ctx ctx, Obj obj = null, List<Expr> namedArgs = null)
         {
+            if (args.Count == 1 && args[0].Tp == TP.Int && args[0].Int() < 0 || args.Count == 2 && args[0].Tp == TP.Int && args[1].Tp == TP.Int && args[0].Int() > args[1].Int())
+                return Expr.Err("#数学库@随机数函数参数错误");
             if (args.Count == 1)
             {
                 if (args[0].Tp == TP.Int)

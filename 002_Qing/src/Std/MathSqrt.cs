@@ -9,6 +9,7 @@ namespace Qing.Std
         public override Expr Run(List<Expr> args, Ctx ctx, Obj obj = null, List<Expr> namedArgs = null)
         {
             if (args.Count == 0) return Expr.Err("#数学库@平方根函数参数不足");
+            if (args[0].Tp == TP.Int && args[0].Int() < 0 || args[0].Tp == TP.Float && args[0].Float() < 0) return Expr.Err("#数学库@平方根函数参数错误");
             if (args[0].Tp == TP.Int)
                 return new Expr(TP.Float, (decimal)Math.Sqrt(args[0].Int()));
             else if (args[0].Tp == TP.Float)

@@ -27,7 +27,7 @@ namespace Qing.Std
             var repstr = str.Trim();
             if (repstr[0] == '"')
             {
-                return new Expr(TP.Str, repstr[1..(repstr.Length - 1)]);
+                return new Expr(TP.Str, System.Text.RegularExpressions.Regex.Unescape(repstr[1..(repstr.Length - 1)]));
             }
             else if (Parser.IsNumberStr(repstr) == 0)
             {
@@ -35,31 +35,40 @@ namespace Qing.Std
             }
             else if (Parser.IsNumberStr(repstr) == 1)
             {
-                return new Expr(TP.Float, Convert.ToDecimal(repstr));
+                return new Expr(TP.Float, Convert.ToDecimal(repstr, System.Globalization.CultureInfo.InvariantCulture));
+            }
+            else if (repstr == "true" || repstr == "false")
+            {
+                return new Expr(TP.Bool, repstr == "true");
+            }
+            else if (repstr == "null")
+            {
+                return new Expr();
             }
             else
             {
                 var v = new Expr(0);
-                if (str[0] == '[')
+                if (repstr[0] == '[')
                 {
                     v.Tp = TP.Arr;
                     v.List = new List<Expr>();
-                    var v0 = str[1..(str.Length - 1)].Split(',');
+                    var v0 = SplitTop(repstr[1..(repstr.Length - 1)], ',');
+                    if (v0.Length == 1 && v0[0].Trim() == "") return v;
                     foreach (var e in v0)
                     {
                         v.List.Add(parseJson(e));
                     }
                     return v;
                 }
-                else if (str[0] == '{')
+                else if (repstr[0] == '{')
                 {
                     v.Tp = TP.Obj;
                     v.Val = new Obj();
-                    var v0 = str[1..(str.Length - 1)].Split(',');
-                    if (v0.Length == 1 && v0[0] == "") return v;
+                    var v0 = SplitTop(repstr[1..(repstr.Length - 1)], ',');
+                    if (v0.Length == 1 && v0[0].Trim() == "") return v;
                     foreach (var e in v0)
                     {
-                        var v1 = e.Split(':');
+                        var v1 = SplitTop(e, ':');
                         if (v1.Length != 2)
                         {
                             throw new Exception("对象类型的Json字符串格式错误");
@@ -78,6 +87,33 @@ namespace Qing.Std
                 }
             }
             return new(0);
+        }
+
+        /// <summary>按最外层的分隔符切分，字符串里和嵌套的数组、对象里的分隔符不算</summary>
+        static string[] SplitTop(string str, char sep)
+        {
+            var parts = new List<string>();
+            int depth = 0, start = 0;
+            var inStr = false;
+            for (var i = 0; i < str.Length; i++)
+            {
+                var c = str[i];
+                if (inStr)
+                {
+                    if (c == '\\') i++;
+                    else if (c == '"') inStr = false;
+                }
+                else if (c == '"') inStr = true;
+                else if (c == '[' || c == '{') depth++;
+                else if (c == ']' || c == '}') depth--;
+                else if (c == sep && depth == 0)
+                {
+                    parts.Add(str[start..i]);
+                    start = i + 1;
+                }
+            }
+            parts.Add(str[start..]);
+            return parts.ToArray();
         }
     }
 }

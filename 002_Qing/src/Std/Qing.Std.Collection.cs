@@ -209,7 +209,7 @@ namespace Qing.Std
             {
                 if (args[1].Tp == TP.Arr)
                 {
-                    for (var i = 0; i < args[0].List.Count - args[1].List.Count + 1 && count > 0; i++)
+                    for (var i = 0; args[1].List.Count > 0 && i < args[0].List.Count - args[1].List.Count + 1 && count > 0; i++)
                     {
                         var match = true;
                         for (var j = 0; j < args[1].List.Count; j++)
@@ -230,6 +230,7 @@ namespace Qing.Std
                                     args[0].List.Insert(i, args[2].List[j].Dup());
                                     i++;
                                 }
+                                i--;
                             }
                             else
                             {
@@ -255,6 +256,7 @@ namespace Qing.Std
                                     args[0].List.Insert(i, args[2].List[j].Dup());
                                     i++;
                                 }
+                                i--;
                             }
                             else
                             {
@@ -289,7 +291,7 @@ namespace Qing.Std
                     o = args[2].ToStr();
                 }
                 var i = 0;
-                while (i < str.Length - b.Length + 1 && count > 0)
+                while (b.Length > 0 && i < str.Length - b.Length + 1 && count > 0)
                 {
                     if (str[i..(i + b.Length)] == b)
                     {
@@ -566,7 +568,7 @@ namespace Qing.Std
                 }
                 if (trim_mode >= 0)
                 {
-                    while (r > 0 && ls[r].Eq(spl))
+                    while (r >= 0 && ls[r].Eq(spl))
                     {
                         r--;
                     }
@@ -669,6 +671,10 @@ namespace Qing.Std
                         step = args[2].Float();
                     }
                 }
+            }
+            if (step <= 0)
+            {
+                return Expr.Err("范围函数参数错误", 0, "标准输入");
             }
             if (args.Count >= 2)
             {

@@ -40,7 +40,13 @@ namespace Qing.Std
                 }
                 if (args.Count > 1 && args[1].Tp == TP.Str)
                 {
-                    return new Expr(TP.Str, args[0].Date().ToString(args[1].Str()), 0, "标准输入");
+                    try
+                    {
+                        return new Expr(TP.Str, args[0].Date().ToString(args[1].Str()), 0, "标准输入");
+                    }
+                    catch (FormatException)
+                    {
+                    }
                 }
             }
             return Expr.Err("时间·格式化函数参数错误", 0, "标准输入");
@@ -62,9 +68,9 @@ namespace Qing.Std
             {
                 return new Expr(TP.Date, default(DateTime), 0, "标准输入");
             }
-            if (args.Count > 0 && args[0].Tp == TP.Str)
+            if (args.Count > 0 && args[0].Tp == TP.Str && DateTime.TryParse(args[0].Str(), out var date))
             {
-                return new Expr(TP.Date, DateTime.Parse(args[0].Str()), 0, "标准输入");
+                return new Expr(TP.Date, date, 0, "标准输入");
             }
             return Expr.Err("时间·创建函数参数错误", 0, "标准输入");
         }

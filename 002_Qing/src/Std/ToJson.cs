@@ -27,7 +27,7 @@ namespace Qing.Std
                 case TP.Int:
                     return Convert.ToString(e.Int());
                 case TP.Float:
-                    return Convert.ToString(e.Float());
+                    return Convert.ToString(e.Float(), System.Globalization.CultureInfo.InvariantCulture);
                 case TP.Rune:
                     return "\"" + (Parser.Char2tranfer(e.Char()) ?? e.Char().ToString()) + "\"";
                 case TP.Str:
