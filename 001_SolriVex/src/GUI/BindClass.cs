@@ -10,15 +10,15 @@ namespace SolriVex.GUI
     {
         public BindClass(Obj obj) : base(obj) { }
         public override Expr Qget(Ctx ctx = null) {
-            return new Expr(TP.Str, (obj as QBaseView).classs);
+            return new Expr(TP.Str, (obj as QBaseView).className);
         }
 
         public override Expr Gset(Expr val, Ctx ctx = null) {
-            var clssExpr = val; if (val.Tp != TP.Brace) clssExpr = clssExpr.Eval(ctx);
-            if (clssExpr.Tp == TP.Brace)
+            var classExpr = val; if (val.Tp != TP.Brace) classExpr = classExpr.Eval(ctx);
+            if (classExpr.Tp == TP.Brace)
             {
-                (obj as QBaseView).classs = (val.Tp == TP.Brace ? val : val.List[1]).ToStr();
-                foreach (var p in clssExpr.List)
+                (obj as QBaseView).className = (val.Tp == TP.Brace ? val : val.List[1]).ToStr();
+                foreach (var p in classExpr.List)
                 {
                     if (p.Tp == TP.Op)
                     {

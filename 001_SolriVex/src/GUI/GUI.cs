@@ -118,96 +118,96 @@ namespace SolriVex.GUI
             }
             if (nm.Tp != TP.Str) throw new Exception("图形标签的名称类型有误" + nm.ToStr());
             //创建图形控件
-            QBaseView vew = null;
+            QBaseView view = null;
             if (nm.Str() == "窗口")
             {
-                vew = new QBasePageObj();
+                view = new QBasePageObj();
             }
             if (nm.Str() == "标签")
             {
-                vew = new LabelView();
+                view = new LabelView();
             }
             if (nm.Str() == "文本标签")
             {
-                vew = new LabelView();
+                view = new LabelView();
             }
             if (nm.Str() == "图片")
             {
-                vew = new ImageView();
+                view = new ImageView();
             }
             if (nm.Str() == "按钮")
             {
-                vew = new ButtonView();
+                view = new ButtonView();
             }
             if (nm.Str() == "输入框")
             {
-                vew = new EntryView();
+                view = new EntryView();
             }
             if (nm.Str() == "文本框")
             {
-                vew = new EditorView();
+                view = new EditorView();
             }
             if (nm.Str() == "面板")
             {
-                vew = new PanelView();
+                view = new PanelView();
             }
             if (nm.Str() == "行面板")
             {
-                vew = new RowPanelView();
+                view = new RowPanelView();
             }
             if (nm.Str() == "列面板")
             {
-                vew = new ColPanelView();
+                view = new ColPanelView();
             }
             if (nm.Str() == "单选框")
             {
-                vew = new RadioButtonView();
+                view = new RadioButtonView();
             }
             if (nm.Str() == "复选框")
             {
-                vew = new CheckBoxView();
+                view = new CheckBoxView();
             }
             if (nm.Str() == "下拉框")
             {
-                vew = new PickerView();
+                view = new PickerView();
             }
             if (nm.Str() == "列表框")
             {
-                vew = new ListBoxView();
+                view = new ListBoxView();
             }
             if (nm.Str() == "开关按钮")
             {
-                vew = new SwitchView();
+                view = new SwitchView();
             }
             if (nm.Str() == "日期选择器")
             {
-                vew = new DatePickerView();
+                view = new DatePickerView();
             }           
             if (nm.Str() == "时间选择器")
             {
-                vew = new TimePickerView();
+                view = new TimePickerView();
             }
             if (nm.Str() == "滚动面板")
             {
-                vew = new ScrollPanelView();
+                view = new ScrollPanelView();
             }
-            if (vew == null) throw new Exception("无法识别的标签--" + nm.Str());
-            vew.Init();
+            if (view == null) throw new Exception("无法识别的标签--" + nm.Str());
+            view.Init();
             //设置控件元素
-            if (vew.Raw is Microsoft.Maui.Controls.View && !(vew.Raw is Microsoft.Maui.Controls.Layout))
+            if (view.Raw is Microsoft.Maui.Controls.View && !(view.Raw is Microsoft.Maui.Controls.Layout))
             {
-                (vew.Raw as Microsoft.Maui.Controls.View).LayoutFlags(AbsoluteLayoutFlags.PositionProportional).LayoutBounds(0.5, 0.5); //设置相对值
+                (view.Raw as Microsoft.Maui.Controls.View).LayoutFlags(AbsoluteLayoutFlags.PositionProportional).LayoutBounds(0.5, 0.5); //设置相对值
             }
             //获取控件
-            Expr nvew = new Expr(TP.Obj, vew);
+            Expr viewExpr = new Expr(TP.Obj, view);
             //迭代设置属性
             foreach (var at in tg.Attrs)
             {
                 //这里需要判断一下，当前对象是否存在对应的属性
-                if (vew.Map.ContainsKey(at.List[0].Str()))
+                if (view.Map.ContainsKey(at.List[0].Str()))
                 {
                     //检查控件是否有对应的绑定属性，才能绑定
-                    Expr prop = vew.GetNow(at.List[0].Str());
+                    Expr prop = view.GetNow(at.List[0].Str());
                     if (prop.Tp == TP.Prop)
                     {
                         if (at.List[0].Str() == "#类")
@@ -221,12 +221,12 @@ namespace SolriVex.GUI
                     }
                     else
                     {
-                        vew.PutNow(at.List[0].Str(), at.List[1].Eval(ctx));
+                        view.PutNow(at.List[0].Str(), at.List[1].Eval(ctx));
                     }
                 }
                 else
                 {
-                    vew.PutNow(at.List[0].Str(), at.List[1].Eval(ctx));
+                    view.PutNow(at.List[0].Str(), at.List[1].Eval(ctx));
                 }
             }
             //迭代设置控件子视图
@@ -239,18 +239,18 @@ namespace SolriVex.GUI
                     Expr cld = cn.Eval(ctx);
                     if (cld.Tp == TP.Obj && cld.Obj().Raw is Microsoft.Maui.Controls.View)
                     {
-                        vew.AddChild(cld.Obj().Raw as Microsoft.Maui.Controls.View, -1);
-                        vew.Children.Add(cld);
+                        view.AddChild(cld.Obj().Raw as Microsoft.Maui.Controls.View, -1);
+                        view.Children.Add(cld);
                     }
                     else if (cld.Tp == TP.Tag)
                     {
                         var na = GUI.MakeView(cld, ctx, obj);
-                        vew.AddChild((Microsoft.Maui.Controls.View)na.Obj().Raw, -1);
-                        vew.Children.Add(na);
+                        view.AddChild((Microsoft.Maui.Controls.View)na.Obj().Raw, -1);
+                        view.Children.Add(na);
                     }
                 }
             }
-            return nvew;
+            return viewExpr;
         }
     }
 

@@ -70,13 +70,13 @@ namespace SolriVex.GUI
             public override Expr Qget(Ctx ctx = null)
             {
                 var tp=TP.Str;
-                return new(tp, (obj.Raw as QBasePage).TitleLable.Text);
+                return new(tp, (obj.Raw as QBasePage).TitleLabel.Text);
             }
             public override Expr Gset(Expr val, Ctx ctx = null)
             {
                 if (val.Tp==TP.Str)
                 {
-                    (obj.Raw as QBasePage).TitleLable.Text = val.Str();
+                    (obj.Raw as QBasePage).TitleLabel.Text = val.Str();
                 }
                 else throw new Exception("页面标题必须为字符串类型");
                 // Setters hand back the given value unchanged.
@@ -93,13 +93,13 @@ namespace SolriVex.GUI
             {
                 var tp = TP.Int;
                 // The cast truncates a fractional size, so a size of 20.5 reads back as 20.
-                return new(tp, (int)(obj.Raw as QBasePage).TitleLable.FontSize);
+                return new(tp, (int)(obj.Raw as QBasePage).TitleLabel.FontSize);
             }
             public override Expr Gset(Expr val, Ctx ctx = null)
             {
                 if (val.Tp == TP.Int)
                 {
-                    (obj.Raw as QBasePage).TitleLable.FontSize = (double)val.Int();
+                    (obj.Raw as QBasePage).TitleLabel.FontSize = (double)val.Int();
                 }
                 else throw new Exception("页面标题字号必须为整数类型");
                 return val;
@@ -113,15 +113,15 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
-                if ((obj.Raw as QBasePage).TitleLable.TextColor == null) return Expr.NoneExpr;
+                if ((obj.Raw as QBasePage).TitleLabel.TextColor == null) return Expr.NoneExpr;
                 var tp = TP.Str;
-                return new(tp, (obj.Raw as QBasePage).TitleLable.TextColor.ToHex());
+                return new(tp, (obj.Raw as QBasePage).TitleLabel.TextColor.ToHex());
             }
             public override Expr Gset(Expr val, Ctx ctx = null)
             {
                 if (val.Tp == TP.Str)
                 {
-                    (obj.Raw as QBasePage).TitleLable.TextColor = Color.Parse(val.Str());
+                    (obj.Raw as QBasePage).TitleLabel.TextColor = Color.Parse(val.Str());
                 }
                 else throw new Exception("页面标题颜色必须为字符串类型");
                 return val;

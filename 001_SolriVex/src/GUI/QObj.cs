@@ -67,7 +67,7 @@ namespace SolriVex.GUI
 
 
         public string name = "";
-        public string classs = "";
+        public string className = "";
         public List<Expr> Children = new();
         public Expr TappedAction = Expr.NoneExpr;
 

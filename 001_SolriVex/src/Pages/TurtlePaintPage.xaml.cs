@@ -24,7 +24,7 @@ public partial class TurtlePaintPage : ContentPage {
 		turtle.Map["#颜色"] = new Expr( TP.Prop, new BindColor(turtle) );
 		turtle.Map["#角度"] = new Expr(TP.Prop, new BindAngle(turtle ) );
 		turtle.Map["#坐标"] = new Expr( TP.Prop, new BindXY(turtle ) );
-		turtle.Map["#线宽"] = new Expr( TP.Prop, new BindStoreWidth(turtle) );
+		turtle.Map["#线宽"] = new Expr( TP.Prop, new BindStrokeWidth(turtle) );
 		turtle.Map["#显示动画"] = new Expr( TP.Prop, new BindShowAnimate(turtle) );
 		Env.UsrCtx.PutNow( "#小乌龟", new Expr(TP.Obj, turtle) );
 	}
@@ -34,7 +34,7 @@ public partial class TurtlePaintPage : ContentPage {
 	public int imgIdx = 0;
 	public bool showAnimate = true;
 	public Microsoft.Maui.Graphics.Color color = Colors.Black;
-	public float storeWidth = 1;
+	public float strokeWidth = 1;
 
 	public Qing.Lang.Obj turtle;
 
@@ -114,7 +114,7 @@ public partial class TurtlePaintPage : ContentPage {
 										new Point(p.currPos.Item1,p.currPos.Item2)
 									},
 										Stroke = p.color,
-										StrokeThickness = p.storeWidth
+										StrokeThickness = p.strokeWidth
 									} );
 								}
 								return;
@@ -133,7 +133,7 @@ public partial class TurtlePaintPage : ContentPage {
 										new Point(nx,ny)
 									},
 									Stroke = p.color,
-									StrokeThickness = p.storeWidth
+									StrokeThickness = p.strokeWidth
 								} );
 							}
 							return;
@@ -224,7 +224,7 @@ public partial class TurtlePaintPage : ContentPage {
 										new Point(p.currPos.Item1,p.currPos.Item2)
 									},
 										Stroke = p.color,
-										StrokeThickness = p.storeWidth
+										StrokeThickness = p.strokeWidth
 									} );
 								}
 								return;
@@ -246,7 +246,7 @@ public partial class TurtlePaintPage : ContentPage {
 										new Point(distX,distY)
 									},
 									Stroke = p.color,
-									StrokeThickness = p.storeWidth
+									StrokeThickness = p.strokeWidth
 								} );
 							}
 							return;
@@ -291,7 +291,7 @@ public partial class TurtlePaintPage : ContentPage {
 			}
 			float originAngle = p.r;
 			var c = new Ellipse() { Stroke =p.color,
-									StrokeThickness = p.storeWidth,WidthRequest=0,HeightRequest=0};
+									StrokeThickness = p.strokeWidth,WidthRequest=0,HeightRequest=0};
 			c.LayoutFlags( AbsoluteLayoutFlags.None );
 			c.LayoutBounds( p.currPos.Item1, p.currPos.Item2 );
 			MainThread.BeginInvokeOnMainThread( () => {
@@ -593,21 +593,21 @@ public partial class TurtlePaintPage : ContentPage {
 			return val;
 		}
     }
-    class BindStoreWidth : SolriVex.GUI.GUIProp {
-        public BindStoreWidth( Obj obj ) : base( obj ) {
+    class BindStrokeWidth : SolriVex.GUI.GUIProp {
+        public BindStrokeWidth( Obj obj ) : base( obj ) {
 
 		}
 		public override Expr Qget(Qing.Lang.Ctx ctx=null) {
-			return new Expr(Qing.Lang.TP.Float, (decimal)(obj.Raw as TurtlePaintPage).storeWidth);
+			return new Expr(Qing.Lang.TP.Float, (decimal)(obj.Raw as TurtlePaintPage).strokeWidth);
 		}
 
         public override Expr Gset( Expr val, Ctx ctx = null ) {
 			if(val.Tp == TP.Int || val.Tp == TP.Float ) {
 				lock(obj.Raw as TurtlePaintPage) {
 					if(val.Tp==TP.Int) {
-						(obj.Raw as TurtlePaintPage).storeWidth = val.Int();
+						(obj.Raw as TurtlePaintPage).strokeWidth = val.Int();
                     } else {
-						(obj.Raw as TurtlePaintPage).storeWidth = (float)val.Float();
+						(obj.Raw as TurtlePaintPage).strokeWidth = (float)val.Float();
 					}
 				}
 			} else {

@@ -33,7 +33,7 @@ namespace Qing.Lang
             return -1;
         }
 
-        public static string Char2tranfer(char c)
+        public static string Char2Escape(char c)
         {
             return c switch { '\n' => "\\n", '\t' => "\\t", '"' => "\\\"", '\\' => "\\\\", _ => null };
         }
@@ -41,7 +41,7 @@ namespace Qing.Lang
         public static string FormStr(string s)
         {
             var sb = new StringBuilder();
-            foreach (var c in s) sb.Append(Char2tranfer(c) ?? c.ToString());
+            foreach (var c in s) sb.Append(Char2Escape(c) ?? c.ToString());
             return sb.ToString();
         }
 

@@ -23,9 +23,9 @@ namespace Qing.Proto
             init(ctx);
         }
 
-        public PortObj(string protocl, Ctx ctx) : base(ctx)
+        public PortObj(string protocol, Ctx ctx) : base(ctx)
         {
-            this.Raw = NewSocket(protocl);
+            this.Raw = NewSocket(protocol);
             init(ctx);
         }
 
@@ -348,10 +348,10 @@ namespace Qing.Proto
                 // 因为直接关闭套接字，会导致运行中的接收数据方法出现问题，所以先设置运行中为false，再关闭套接字
                 //但是如果在接收数据方法的处理中调用关闭方法，会导致接收数据方法无法继续接收数据
                 //所以不能在接收处理方法中调用关闭方法
-                Expr isRuning = obj.GetNow("#运行中");
-                if (isRuning.ToBool()) {
-                    lock (isRuning) {
-                        isRuning.Val = false;
+                Expr isRunning = obj.GetNow("#运行中");
+                if (isRunning.ToBool()) {
+                    lock (isRunning) {
+                        isRunning.Val = false;
                     }
                 }
                 ((PortObj)obj).Raw.Close();

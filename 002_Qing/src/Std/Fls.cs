@@ -11,13 +11,13 @@ namespace Qing.Std
         {
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
-                var sp0 = path.Split('\\', '/');
-                return sp0[sp0.Length - 1];
+                var parts = path.Split('\\', '/');
+                return parts[parts.Length - 1];
             }
             else
             {
-                var sp0 = path.Split('/');
-                return sp0[sp0.Length - 1];
+                var parts = path.Split('/');
+                return parts[parts.Length - 1];
             }
         }
         public override Expr Run(List<Expr> args, Ctx ctx, Obj obj = null, List<Expr> namedArgs = null)

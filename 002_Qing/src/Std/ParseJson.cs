@@ -52,9 +52,9 @@ namespace Qing.Std
                 {
                     v.Tp = TP.Arr;
                     v.List = new List<Expr>();
-                    var v0 = SplitTop(repstr[1..(repstr.Length - 1)], ',');
-                    if (v0.Length == 1 && v0[0].Trim() == "") return v;
-                    foreach (var e in v0)
+                    var items = SplitTop(repstr[1..(repstr.Length - 1)], ',');
+                    if (items.Length == 1 && items[0].Trim() == "") return v;
+                    foreach (var e in items)
                     {
                         v.List.Add(parseJson(e));
                     }
@@ -64,23 +64,23 @@ namespace Qing.Std
                 {
                     v.Tp = TP.Obj;
                     v.Val = new Obj();
-                    var v0 = SplitTop(repstr[1..(repstr.Length - 1)], ',');
-                    if (v0.Length == 1 && v0[0].Trim() == "") return v;
-                    foreach (var e in v0)
+                    var items = SplitTop(repstr[1..(repstr.Length - 1)], ',');
+                    if (items.Length == 1 && items[0].Trim() == "") return v;
+                    foreach (var e in items)
                     {
-                        var v1 = SplitTop(e, ':');
-                        if (v1.Length != 2)
+                        var pair = SplitTop(e, ':');
+                        if (pair.Length != 2)
                         {
                             throw new Exception("对象类型的Json字符串格式错误");
                         }
-                        var k = v1[0].Trim();
+                        var k = pair[0].Trim();
                         k = "#" + k[1..(k.Length - 1)].Trim();
-                        var vl = v1[1].Trim();
+                        var value = pair[1].Trim();
                         if (k[0] == '"')
                         {
                             k = k[1..(k.Length - 1)];
                         }
-                        var expr = parseJson(vl);
+                        var expr = parseJson(value);
                         v.Ctx().PutNow(k, expr);
                     }
                     return v;

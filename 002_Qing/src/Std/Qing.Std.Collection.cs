@@ -544,10 +544,10 @@ namespace Qing.Std
             {
                 return Expr.Err("裁切函数参数不足", 0, "标准输入");
             }
-            var trim_mode = 0;
+            var trimMode = 0;
             if (args.Count > 1 && args[1].Tp == TP.Int)
             {
-                trim_mode = args[1].Int();
+                trimMode = args[1].Int();
             }
             if (args[0].Tp == TP.Arr)
             {
@@ -559,14 +559,14 @@ namespace Qing.Std
                 }
                 var l = 0;
                 var r = ls.Count - 1;
-                if (trim_mode <= 0)
+                if (trimMode <= 0)
                 {
                     while (l < ls.Count && ls[l].Eq(spl))
                     {
                         l++;
                     }
                 }
-                if (trim_mode >= 0)
+                if (trimMode >= 0)
                 {
                     while (r >= 0 && ls[r].Eq(spl))
                     {
@@ -587,11 +587,11 @@ namespace Qing.Std
             {
                 if (args.Count > 2 && args[2].Tp == TP.Str && args[2].Str().Length == 1)
                 {
-                    if (trim_mode < 0)
+                    if (trimMode < 0)
                     {
                         return new Expr(TP.Str, args[0].Str().TrimStart(args[2].Str()[0]), 0, "标准输入");
                     }
-                    else if (trim_mode == 0)
+                    else if (trimMode == 0)
                     {
                         return new Expr(TP.Str, args[0].Str().Trim(args[2].Str()[0]), 0, "标准输入");
                     }
@@ -602,11 +602,11 @@ namespace Qing.Std
                 }
                 else
                 {
-                    if (trim_mode < 0)
+                    if (trimMode < 0)
                     {
                         args[0].Val = args[0].Str().TrimStart();
                     }
-                    else if (trim_mode == 0)
+                    else if (trimMode == 0)
                     {
                         args[0].Val = args[0].Str().Trim();
                     }

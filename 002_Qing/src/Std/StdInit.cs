@@ -33,7 +33,7 @@ namespace Qing.Std
             }
             var math = new Obj();
             foreach (var n in new Native[] { new MathAbs(), new MathCeil(), new MathFloor(), new MathRound(), new MathMax(), new MathMin(),
-                new MathPow(), new MathSqrt(), new MathRandom(), new MathRandomSeek(), new MathSin(), new MathCos(), new MathTan() })
+                new MathPow(), new MathSqrt(), new MathRandom(), new MathRandomSeed(), new MathSin(), new MathCos(), new MathTan() })
             {
                 Put(math, n);
             }

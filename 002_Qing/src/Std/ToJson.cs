@@ -29,27 +29,27 @@ namespace Qing.Std
                 case TP.Float:
                     return Convert.ToString(e.Float(), System.Globalization.CultureInfo.InvariantCulture);
                 case TP.Rune:
-                    return "\"" + (Parser.Char2tranfer(e.Char()) ?? e.Char().ToString()) + "\"";
+                    return "\"" + (Parser.Char2Escape(e.Char()) ?? e.Char().ToString()) + "\"";
                 case TP.Str:
                     return "\"" + Parser.FormStr(e.Str()) + "\"";
                 case TP.Arr:
-                    var str0 = "[";
+                    var arrJson = "[";
                     foreach (var en in e.List)
                     {
-                        str0 += toJson(en) + ", ";
+                        arrJson += toJson(en) + ", ";
                     }
-                    if (e.List.Count > 0) str0 = str0.Substring(0, str0.Length - 2);
-                    str0 += "]";
-                    return str0;
+                    if (e.List.Count > 0) arrJson = arrJson.Substring(0, arrJson.Length - 2);
+                    arrJson += "]";
+                    return arrJson;
                 case TP.Obj:
-                    var str1 = "{";
+                    var objJson = "{";
                     foreach (var i in e.Ctx().Map)
                     {
-                        str1 += "\"" + i.Key[1..] + "\": " + toJson(i.Value) + ", ";
+                        objJson += "\"" + i.Key[1..] + "\": " + toJson(i.Value) + ", ";
                     }
-                    if (e.Ctx().Map.Count > 0) str1 = str1.Substring(0, str1.Length - 2);
-                    str1 += "}";
-                    return str1;
+                    if (e.Ctx().Map.Count > 0) objJson = objJson.Substring(0, objJson.Length - 2);
+                    objJson += "}";
+                    return objJson;
             }
             return "null";
         }

@@ -2,7 +2,7 @@ using Qing.Lang;
 
 namespace Qing.Std
 {
-    class MathRandomSeek : Native
+    class MathRandomSeed : Native
     {
         public override string Name { get; set; } = "随机数种子";
         public override string Desc { get; set; } = "参数1-数字，返回逻辑；传入1个整数作为随机数种子";
