@@ -13,7 +13,6 @@ using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Platform;
 using Rectangle = Microsoft.Maui.Graphics.Rect;
-using Microsoft.Maui.Controls;
 namespace SolriVex;
 
 public partial class MainPage : ContentPage

@@ -26,7 +26,7 @@ namespace SolriVex.GUI
                         {
                             if (obj.Map.ContainsKey(p.List[0].Str()))
                             {
-                                Expr current = (Expr)obj.GetNow(p.List[0].Str());
+                                Expr current = obj.GetNow(p.List[0].Str());
                                 if (current.Tp == TP.Prop)
                                 {
                                     if (p.List[0].Str() == "#类")

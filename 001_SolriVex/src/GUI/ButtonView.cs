@@ -35,8 +35,7 @@ class ButtonView : QBaseView
         public override Expr Qget(Ctx? ctx = null)
         {
             dynamic btn = obj;
-            var ret = new Expr(TP.Str, btn.Raw.Text as string);
-            return ret;
+            return new Expr(TP.Str, btn.Raw.Text as string);
         }
         public override Expr Gset(Expr val, Ctx? ctx = null)
         {
@@ -58,8 +57,7 @@ class ButtonView : QBaseView
         {
             dynamic btn = obj;
             if (btn.Raw.TextColor == null) return Expr.NoneExpr;
-            var ret = new Expr(TP.Str, (btn.Raw.TextColor as Microsoft.Maui.Graphics.Color).ToHex());
-            return ret;
+            return new Expr(TP.Str, (btn.Raw.TextColor as Microsoft.Maui.Graphics.Color).ToHex());
         }
         public override Expr Gset(Expr val, Ctx? ctx = null)
         {
@@ -87,8 +85,7 @@ class ButtonView : QBaseView
                 new Expr(TP.Int, (int)btn.Raw.Padding.Bottom),
                 new Expr(TP.Int, (int)btn.Raw.Padding.Left),
             ];
-            var ret = new Expr(TP.Arr, 0, [.. exprs]);
-            return ret;
+            return new Expr(TP.Arr, 0, [.. exprs]);
         }
         public override Expr Gset(Expr val, Ctx? ctx = null)
         {
@@ -148,8 +145,7 @@ class ButtonView : QBaseView
         public override Expr Qget(Ctx? ctx = null)
         {
             dynamic btn = obj;
-            var ret = new Expr(TP.Int, btn.Raw.CornerRadius as int? ?? default);
-            return ret;
+            return new Expr(TP.Int, btn.Raw.CornerRadius as int? ?? default);
         }
         public override Expr Gset(Expr val, Ctx? ctx = null)
         {

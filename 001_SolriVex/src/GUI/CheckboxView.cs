@@ -28,8 +28,7 @@ class CheckBoxView : QBaseView
         public override Expr Qget(Ctx? ctx = null)
         {
             dynamic btn = obj;
-            var ret = new Expr(TP.Bool, btn.Raw.IsChecked as bool? ?? default);
-            return ret;
+            return new Expr(TP.Bool, btn.Raw.IsChecked as bool? ?? default);
         }
         public override Expr Gset(Expr val, Ctx? ctx = null)
         {
@@ -44,8 +43,7 @@ class CheckBoxView : QBaseView
         {
             dynamic btn = obj;
             if (btn.Raw.Color == null) return Expr.NoneExpr;
-            var ret = new Expr(TP.Str, (btn.Raw.Color as Microsoft.Maui.Graphics.Color).ToHex());
-            return ret;
+            return new Expr(TP.Str, (btn.Raw.Color as Microsoft.Maui.Graphics.Color).ToHex());
         }
         public override Expr Gset(Expr val, Ctx? ctx = null)
         {

@@ -32,8 +32,7 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
-                TP tp = TP.Str;
-                return new Expr(tp, (this.obj.Raw as Editor).Text);
+                return new Expr(TP.Str, (this.obj.Raw as Editor).Text);
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null)
@@ -58,8 +57,7 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
-                TP tp = TP.Int;
-                return new Expr(tp, (int)(this.obj.Raw as Editor).FontSize);
+                return new Expr(TP.Int, (int)(this.obj.Raw as Editor).FontSize);
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null)
@@ -84,9 +82,8 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
-                TP tp = TP.Str;
                 if ((this.obj.Raw as Editor).TextColor == null) return Expr.NoneExpr;
-                return new Expr(tp, (this.obj.Raw as Editor).TextColor.ToHex());
+                return new Expr(TP.Str, (this.obj.Raw as Editor).TextColor.ToHex());
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null)

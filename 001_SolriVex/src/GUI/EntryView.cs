@@ -32,8 +32,7 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
-                TP tp = TP.Str;
-                return new Expr(tp, (this.obj.Raw as Entry).Text);
+                return new Expr(TP.Str, (this.obj.Raw as Entry).Text);
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null)
@@ -58,8 +57,7 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
-                TP tp = TP.Int;
-                return new Expr(tp, (int)(this.obj.Raw as Entry).FontSize);
+                return new Expr(TP.Int, (int)(this.obj.Raw as Entry).FontSize);
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null)
@@ -84,9 +82,8 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
-                TP tp = TP.Str;
                 if ((this.obj.Raw as Entry).TextColor == null) return Expr.NoneExpr;
-                return new Expr(tp, (this.obj.Raw as Entry).TextColor.ToHex());
+                return new Expr(TP.Str, (this.obj.Raw as Entry).TextColor.ToHex());
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null)
@@ -111,8 +108,7 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
-                TP tp = TP.Bool;
-                return new Expr(tp, (this.obj.Raw as Entry).IsPassword);
+                return new Expr(TP.Bool, (this.obj.Raw as Entry).IsPassword);
             }
 
             public override Expr Gset(Expr val, Ctx ctx = null)

@@ -48,8 +48,7 @@ namespace SolriVex.GUI
             public override Expr Gset(Expr val, Ctx? ctx = null)
             {
                 ListBoxView _this = (this.obj as ListBoxView)!;
-                var raw_val = (this.obj as dynamic).Raw;
-                var prop = raw_val as Microsoft.Maui.Controls.ListView;
+                var prop = this.obj.Raw as Microsoft.Maui.Controls.ListView;
                 if (val.Tp == TP.Arr)
                 {
                     List<string> l = new();
@@ -79,18 +78,16 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx? ctx = null)
             {
-                var raw_val=(this.obj as dynamic).Raw;
-                var prop=raw_val as Microsoft.Maui.Controls.ListView;
+                var prop=this.obj.Raw as Microsoft.Maui.Controls.ListView;
                 return new (TP.Str, (prop!.SelectedItem as string)!);
             }
 
             public override Expr Gset(Expr val, Ctx? ctx = null)
             {
                 ListBoxView _this = (this.obj as ListBoxView)!;
-                var raw_val=(this.obj as dynamic).Raw;
                 if (val.Tp == TP.Str)
                 {
-                    var prop = raw_val as Microsoft.Maui.Controls.ListView;
+                    var prop = this.obj.Raw as Microsoft.Maui.Controls.ListView;
                     if (prop != null && _this.SourceList.IndexOf(val.Str()) >= 0)
                         prop.SelectedItem = val.Str();
                     return val;

@@ -27,7 +27,7 @@ namespace SolriVex.GUI
                 }
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -47,7 +47,7 @@ namespace SolriVex.GUI
                 }
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -60,7 +60,7 @@ namespace SolriVex.GUI
                 (Raw as AbsoluteLayout)!.Children.Remove(element);
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }

@@ -45,13 +45,12 @@ internal class PickerView : QBaseView
 
         public override Expr Qget(Ctx ctx = null)
         {
-            var t = TP.Str;
-            return new Expr(t, ((obj as dynamic).Raw as Picker).Title);
+            return new Expr(TP.Str, (obj.Raw as Picker).Title);
         }
 
         public override Expr Gset(Expr val, Ctx ctx = null)
         {
-            Picker b = (obj as dynamic).Raw as Picker;
+            Picker b = obj.Raw as Picker;
             if (val.Tp == TP.Str)
             {
                 b.Title = val.Str();
@@ -67,13 +66,12 @@ internal class PickerView : QBaseView
 
         public override Expr Qget(Ctx ctx = null)
         {
-            var t = TP.Int;
-            return new Expr(t, (int)((obj as dynamic).Raw as Picker).FontSize);
+            return new Expr(TP.Int, (int)(obj.Raw as Picker).FontSize);
         }
 
         public override Expr Gset(Expr val, Ctx ctx = null)
         {
-            Picker b = (obj as dynamic).Raw as Picker;
+            Picker b = obj.Raw as Picker;
             if (val.Tp == TP.Int)
             {
                 b.FontSize = val.Int();
@@ -89,14 +87,13 @@ internal class PickerView : QBaseView
 
         public override Expr Qget(Ctx ctx = null)
         {
-            var t = TP.Str;
-            if (((obj as dynamic).Raw as Picker).TitleColor == null) return Expr.NoneExpr;
-            return new Expr(t, ((obj as dynamic).Raw as Picker).TitleColor.ToHex());
+            if ((obj.Raw as Picker).TitleColor == null) return Expr.NoneExpr;
+            return new Expr(TP.Str, (obj.Raw as Picker).TitleColor.ToHex());
         }
 
         public override Expr Gset(Expr val, Ctx ctx = null)
         {
-            Picker b = (obj as dynamic).Raw as Picker;
+            Picker b = obj.Raw as Picker;
             if (val.Tp == TP.Str)
             {
                 b.TitleColor = Color.Parse(val.Str());
@@ -112,14 +109,13 @@ internal class PickerView : QBaseView
 
         public override Expr Qget(Ctx ctx = null)
         {
-            var t = TP.Str;
-            if (((obj as dynamic).Raw as Picker).TextColor == null) return Expr.NoneExpr;
-            return new Expr(t, ((obj as dynamic).Raw as Picker).TextColor.ToHex());
+            if ((obj.Raw as Picker).TextColor == null) return Expr.NoneExpr;
+            return new Expr(TP.Str, (obj.Raw as Picker).TextColor.ToHex());
         }
 
         public override Expr Gset(Expr val, Ctx ctx = null)
         {
-            Picker b = (obj as dynamic).Raw as Picker;
+            Picker b = obj.Raw as Picker;
             if (val.Tp == TP.Str)
             {
                 b.TextColor = Color.Parse(val.Str());
@@ -146,7 +142,7 @@ internal class PickerView : QBaseView
         public override Expr Gset(Expr val, Ctx ctx = null)
         {
             PickerView d = obj as PickerView;
-            Picker b = (obj as dynamic).Raw as Picker;
+            Picker b = obj.Raw as Picker;
             if (val.Tp == TP.Arr)
             {
                 List<string> vb = new List<string>();
@@ -172,13 +168,12 @@ internal class PickerView : QBaseView
 
         public override Expr Qget(Ctx ctx = null)
         {
-            var t = TP.Int;
-            return new Expr(t, ((obj as dynamic).Raw as Picker).SelectedIndex);
+            return new Expr(TP.Int, (obj.Raw as Picker).SelectedIndex);
         }
 
         public override Expr Gset(Expr val, Ctx ctx = null)
         {
-            Picker b = (obj as dynamic).Raw as Picker;
+            Picker b = obj.Raw as Picker;
             if (val.Tp == TP.Int)
             {
                 b.SelectedIndex = val.Int();
@@ -194,14 +189,13 @@ internal class PickerView : QBaseView
 
         public override Expr Qget(Ctx ctx = null)
         {
-            var t = TP.Str;
-            return new Expr(t, ((obj as dynamic).Raw as Picker).SelectedItem as string);
+            return new Expr(TP.Str, (obj.Raw as Picker).SelectedItem as string);
         }
 
         public override Expr Gset(Expr val, Ctx ctx = null)
         {
             PickerView d = obj as PickerView;
-            Picker b = (obj as dynamic).Raw as Picker;
+            Picker b = obj.Raw as Picker;
             if (val.Tp == TP.Str)
             {
                 int ndx = d.SourceList.IndexOf(val.Str());

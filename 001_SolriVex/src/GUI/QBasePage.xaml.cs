@@ -23,7 +23,7 @@ namespace SolriVex.GUI
                 else Panel.Insert(idx, element);
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -38,7 +38,7 @@ namespace SolriVex.GUI
                 else Panel.Children.RemoveAt(idx);
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -52,7 +52,7 @@ namespace SolriVex.GUI
                 Panel.Children.Remove(element);
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -69,8 +69,7 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
-                var tp=TP.Str;
-                return new(tp, (obj.Raw as QBasePage).TitleLabel.Text);
+                return new(TP.Str, (obj.Raw as QBasePage).TitleLabel.Text);
             }
             public override Expr Gset(Expr val, Ctx ctx = null)
             {
@@ -91,15 +90,14 @@ namespace SolriVex.GUI
 
             public override Expr Qget(Ctx ctx = null)
             {
-                var tp = TP.Int;
                 // The cast truncates a fractional size, so a size of 20.5 reads back as 20.
-                return new(tp, (int)(obj.Raw as QBasePage).TitleLabel.FontSize);
+                return new(TP.Int, (int)(obj.Raw as QBasePage).TitleLabel.FontSize);
             }
             public override Expr Gset(Expr val, Ctx ctx = null)
             {
                 if (val.Tp == TP.Int)
                 {
-                    (obj.Raw as QBasePage).TitleLabel.FontSize = (double)val.Int();
+                    (obj.Raw as QBasePage).TitleLabel.FontSize = val.Int();
                 }
                 else throw new Exception("页面标题字号必须为整数类型");
                 return val;
@@ -114,8 +112,7 @@ namespace SolriVex.GUI
             public override Expr Qget(Ctx ctx = null)
             {
                 if ((obj.Raw as QBasePage).TitleLabel.TextColor == null) return Expr.NoneExpr;
-                var tp = TP.Str;
-                return new(tp, (obj.Raw as QBasePage).TitleLabel.TextColor.ToHex());
+                return new(TP.Str, (obj.Raw as QBasePage).TitleLabel.TextColor.ToHex());
             }
             public override Expr Gset(Expr val, Ctx ctx = null)
             {
@@ -141,8 +138,7 @@ namespace SolriVex.GUI
                 // The XAML gives Panel no background, so BackgroundColor stays null until a script
                 // sets one. Returning none here avoids calling ToHex on null.
                 if ((obj.Raw as QBasePage).Panel.BackgroundColor == null) return Expr.NoneExpr;
-                var tp = TP.Str;
-                return new(tp, (obj.Raw as QBasePage).Panel.BackgroundColor.ToHex());
+                return new(TP.Str, (obj.Raw as QBasePage).Panel.BackgroundColor.ToHex());
             }
             public override Expr Gset(Expr val, Ctx ctx = null)
             {

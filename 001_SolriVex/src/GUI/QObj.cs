@@ -83,7 +83,6 @@ namespace SolriVex.GUI
             Map["#Z"] = new Expr(TP.Prop, new BindZ(this));
             Map["#横向对齐"] = new Expr(TP.Prop, new BindHorizontalOptions(this));
             Map["#纵向对齐"] = new Expr(TP.Prop, new BindVerticalOptions(this));
-            Map["#Z"] = new Expr(TP.Prop, new BindZ(this));
             Map["@点击命令"] = new Expr(TP.Prop, new BindTapped(this));
         }
 

@@ -131,7 +131,7 @@ namespace SolriVex.GUI
             {
                 if (val.Tp == Qing.Lang.TP.Int)
                 {
-                    (this.obj.Raw as RadioButton).FontSize = (double)val.Int();
+                    (this.obj.Raw as RadioButton).FontSize = val.Int();
                 }
                 else
                 {

@@ -99,9 +99,7 @@ namespace Qing.Proto
             public BindSpan(Obj obj) : base(obj) { }
             public override Expr Qget(Ctx ctx = null)
             {
-                TP tp = TP.Int;
-                int span = ((TimerObj)obj).Span;
-                return new Expr(tp, span);
+                return new Expr(TP.Int, ((TimerObj)obj).Span);
             }
             public override Expr Qset(Expr val, Ctx ctx = null)
             {
@@ -114,9 +112,7 @@ namespace Qing.Proto
             public BindIgnoreErr(Obj obj) : base(obj) { }
             public override Expr Qget(Ctx ctx = null)
             {
-                TP tp = TP.Bool;
-                bool ignore = ((TimerObj)obj).IgnoreErr;
-                return new Expr(tp, ignore);
+                return new Expr(TP.Bool, ((TimerObj)obj).IgnoreErr);
             }
             public override Expr Qset(Expr val, Ctx ctx = null)
             {

@@ -59,7 +59,7 @@ namespace Qing.Std
                 {
                     return Expr.Err("取出函数的范围参数越界", 0, "标准输入");
                 }
-                var res = new Expr(TP.Str, str.Substring(s, s + len - s), 0, "标准输入");
+                var res = new Expr(TP.Str, str.Substring(s, len), 0, "标准输入");
                 args[0].Val = str.Substring(0, s) + str.Substring(s + len, str.Length - (s + len));
                 return res;
             }
@@ -150,7 +150,7 @@ namespace Qing.Std
                 {
                     return Expr.Err("切片函数的范围参数越界", 0, "标准输入");
                 }
-                return new Expr(TP.Str, str.Substring(s, s + len - s), 0, "标准输入");
+                return new Expr(TP.Str, str.Substring(s, len), 0, "标准输入");
             }
             if (args[0].Tp == TP.Bin && args[1].Tp == TP.Int)
             {
