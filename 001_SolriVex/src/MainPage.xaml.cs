@@ -9,10 +9,8 @@ using SolriVex.QingExt;
 using SolriVex.GUI;
 using SolriVex.Views;
 using Qing.Script;
-using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Platform;
-using Rectangle = Microsoft.Maui.Graphics.Rect;
 namespace SolriVex;
 
 public partial class MainPage : ContentPage

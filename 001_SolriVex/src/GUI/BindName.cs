@@ -1,8 +1,6 @@
 using Qing.Lang;
 using System;
-using System.Numerics;
 using Microsoft.Maui.Controls;
-using static Microsoft.Maui.Controls.Button;
 using Microsoft.Maui;
 
 namespace SolriVex.GUI

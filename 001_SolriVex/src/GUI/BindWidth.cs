@@ -1,7 +1,6 @@
 using System;
 using Qing.Lang;
 using CommunityToolkit.Maui.Markup;
-using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui;
 
 namespace SolriVex.GUI

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;

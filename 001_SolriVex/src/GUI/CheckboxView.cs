@@ -1,5 +1,4 @@
 using System;
-using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Maui.Controls;
 using Qing.Lang;
 

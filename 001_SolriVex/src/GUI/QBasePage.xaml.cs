@@ -1,6 +1,5 @@
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Layouts;
-using Microsoft.CSharp.RuntimeBinder;
 using System;
 using Qing.Lang;
 using Microsoft.Maui.Graphics;

@@ -1,6 +1,5 @@
 using Microsoft.Maui.Storage;
 using Qing.Lang;
-using static Microsoft.Maui.ApplicationModel.Permissions;
 
 namespace SolriVex.GUI
 {

@@ -5,14 +5,8 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Layouts;
 using Microsoft.Maui.Graphics.Text;
 using Microsoft.Maui.Graphics;
-using Microsoft.Maui.Controls.Shapes;
 using CommunityToolkit.Maui.Markup;
 using Microsoft.Maui.Storage;
-#if ANDROID
-using Android.Hardware;
-using Android.Provider;
-using Android.Views;
-#endif
 namespace SolriVex.GUI{
 	//控件背景色
 	class BindBackground: GUIProp{

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq.Expressions;
 using Qing.Lang;
-using System.Timers;
 
 namespace Qing.Lang
 {

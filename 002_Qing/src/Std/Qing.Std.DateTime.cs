@@ -1,5 +1,4 @@
 using Qing.Lang;
-using System.Runtime.CompilerServices;
 namespace Qing.Std
 {
     /// <summary>
