@@ -1,7 +1,5 @@
-using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Handlers;
 
-using Color = Microsoft.Maui.Graphics.Color;
 
 namespace SolriVex.Platforms.Android;
 

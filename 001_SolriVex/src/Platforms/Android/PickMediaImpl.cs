@@ -1,11 +1,5 @@
 using Android.Content;
-using Android.Content.Res;
-using Android.Graphics.Drawables;
 using Android.Provider;
-using Microsoft.Maui.Handlers;
-using Microsoft.Maui.Platform;
-using Color = Microsoft.Maui.Graphics.Color;
-using ColorStateList = Android.Content.Res.ColorStateList;
 
 namespace SolriVex.Platforms.Android;
 
